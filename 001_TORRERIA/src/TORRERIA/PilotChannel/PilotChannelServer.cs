@@ -1,0 +1,168 @@
+using System;
+using System.IO.Pipes;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace TORRERIA.PilotChannel
+{
+    public enum PilotChannelIndicatorStates { Off, ConnectedNoOperation, Connected, Disconnected};
+
+    public class PilotChannelEventArgs : EventArgs
+    {
+        public PilotChannelIndicatorStates State { get; protected set; }
+        public string Message { get; protected set; }
+
+        public PilotChannelEventArgs(PilotChannelIndicatorStates indState, string message=null)
+        {
+            State = indState;
+            Message = message;
+        }
+    }
+
+    public class PilotChannelProtocol
+    {
+        internal static string _pipeName = "Dr2d";
+        public event PilotChannelEventHandler SomethingHasChanged;
+
+        public PilotChannelIndicatorStates State { get; protected set; }
+
+        protected PilotChannelProtocol() { State = PilotChannelIndicatorStates.Off; }
+
+        /// <summary>
+        /// The handler helpers below set State before raising, so subscribers read the new state.
+        /// </summary>
+        protected void RaisePilotChannelEventConnectedWaiting()
+        {
+            RaisePilotChannelEvent(new PilotChannelEventArgs(PilotChannelIndicatorStates.ConnectedNoOperation));
+        }
+
+        protected void RaisePilotChannelEventDisconnecting()
+        {
+            RaisePilotChannelEvent(new PilotChannelEventArgs(PilotChannelIndicatorStates.Disconnected));
+        }
+
+        protected void RaisePilotChannelEventOff()
+        {
+            RaisePilotChannelEvent(new PilotChannelEventArgs(PilotChannelIndicatorStates.Off));
+        }
+
+        protected void RaisePilotChannelEvent(PilotChannelEventArgs ea)
+        {
+            State = ea.State;
+            if (SomethingHasChanged != null)
+                SomethingHasChanged(this, ea);
+        }
+    }
+
+    public class PilotChannelClient : PilotChannelProtocol
+    {
+        private Thread _client;
+        internal CancellationTokenSource _cts;
+
+        /// <summary>
+        /// Starts connecting immediately on construction.
+        /// </summary>
+        public PilotChannelClient()
+        {
+            StartAsync();
+        }
+
+        public async void StartAsync()
+        {
+            await Task.Run(BeginListening);
+            // Reports ConnectedNoOperation only if the worker thread is still running after being
+            // started.
+            if(_client!=null && _client.IsAlive)
+            {
+                RaisePilotChannelEventConnectedWaiting();
+
+            }
+        }
+
+        public async void StopAsync()
+        {
+            await Task.Run(EndListening);
+            if(_client==null)
+            {
+                RaisePilotChannelEventOff();
+            }
+        }
+
+        /// <summary>
+        /// Runs on its own foreground thread, which keeps the process alive until it returns.
+        /// </summary>
+        static void ClientThread(Object data)
+        {
+            PilotChannelClient pilotChannelClient = data as PilotChannelClient;
+            CancellationTokenSource cts = pilotChannelClient._cts;
+            NamedPipeClientStream pipeClient =
+                new NamedPipeClientStream(".", _pipeName,
+                    PipeDirection.InOut, PipeOptions.None);
+
+            Console.WriteLine("Connecting to server...\n");
+            // Connect without a timeout waits until a server pipe named "Dr2d" exists on this
+            // machine. Cancellation is not seen during that wait.
+            pipeClient.Connect();
+
+            var ss = new StreamString(pipeClient);
+            // Cancellation is checked only between messages. Each non-empty message is answered
+            // with "<Ok>".
+            while (pipeClient.IsConnected && !cts.IsCancellationRequested)
+            {
+                string serverMessage = ss.ReadString();
+                if (!string.IsNullOrEmpty(serverMessage))
+                {
+                    Console.WriteLine(serverMessage);
+                    string rp = "<Ok>";
+                    ss.WriteString(rp);
+                    Console.WriteLine(rp);
+                }
+            }
+            pipeClient.Close();
+            Thread.Sleep(4000); // Give the client some time to display results before exiting
+        }
+
+        /// <summary>
+        /// Only one worker at a time: a running client is not restarted.
+        /// </summary>
+        private void BeginListening()
+        {
+            if (_client == null)
+            {
+                _cts = new CancellationTokenSource();
+                _client = new Thread(new ParameterizedThreadStart(ClientThread));
+                _client.Start(this);
+            }
+        }
+        private void EndListening()
+        {
+            if (_client != null)
+            {
+                // Disconnected is raised both before and after the thread has ended.
+                RaisePilotChannelEventDisconnecting();
+
+                _cts.Cancel();
+
+                if (_client.IsAlive)
+                {
+                    // check for thread termination
+                    bool isTerminated = false;
+                    // Blocks until the worker finishes, including its final four-second sleep.
+                    while (!isTerminated)
+                    {
+                        isTerminated = _client.Join(250);
+                    }
+                }
+
+                Console.WriteLine("PilotChannelClient thread[{0}] finished.", _client.ManagedThreadId);
+                _client = null;
+                RaisePilotChannelEventDisconnecting();
+            }
+        }
+
+        /// <summary>
+        /// Stopping runs asynchronously from the finalizer, so the thread may outlive this call.
+        /// </summary>
+        ~PilotChannelClient() { StopAsync(); }
+    }
+}
