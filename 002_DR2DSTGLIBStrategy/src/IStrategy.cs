@@ -27,7 +27,24 @@ namespace DR2DSTG_LIB.Strategy {
         RoundCompetitorsUpdates = 10,
         RoundBoardAction = 11,
         QuestAchieved = 12,
-        GameFinalisation = 13
+        GameFinalisation = 13,
+
+        // names PlayerReplay and PlayerWS use for the phases above
+        GAME_INITIALISATION = GameInitialisation,
+        INITIALISATION__DECLARE_BOARD = InitDeclareBoard,
+        INITIALISATION__PLAYER_FEATURES = InitPlayerFeatures,
+        INITIALISATION__START_LOCALTION = InitStartLocation,
+        INITIALISATION__DECLARE_COMPETITORS = InitDeclareCompetitors,
+        INITIALISATION__3_TILES_LOCATIONS = InitThreeLawsOfRoboticsTilesLocations,
+        InitRoboticsLaws = InitThreeLawsOfRoboticsTilesLocations,
+        QUEST__ON_START = QuestStart,
+        ROUND__REQUIRE_CARTOUCHE = RoundRequireCartouche,
+        ROUND__ROBOT_MOVEMENT = RoundRobotMovements,
+        ROUND__BOARD_MOVEMENT = RoundBoardMovements,
+        ROUND__COMPETITORS_UPDATES = RoundCompetitorsUpdates,
+        ROUND__BOARD_ACTION = RoundBoardAction,
+        QUEST__ON_ACHIEVED = QuestAchieved,
+        GAME_FINALISATION = GameFinalisation
     };
 
     /// <summary>

@@ -30,7 +30,18 @@ namespace DR2DSTG_LIB.Strategy {
         law1=0x01,
         law2=0x02,
         law3=0x04,
-        all=0x07
+        all=0x07,
+
+        // names the callers use for the laws above
+        None=none,
+        nothing=none,
+        red=law1,
+        green=law2,
+        blue=law3,
+        FirstAcquiredLaw=law1,
+        SecondAcquiredLaw=law2,
+        ThirdAcquiredLaw=law3,
+        ThreeLaws=all
     }
 
 }

@@ -13,8 +13,6 @@ using System.Windows.Forms;
 using Microsoft.DirectX;
 using Microsoft.DirectX.AudioVideoPlayback;
 
-using DR2D;
-using DR2DSTG;
 using JSON;
 
 namespace DALVIRIO

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DALVIRIO.Logic;
 using TORRERIA;
-using TableScan = DR2DSTG_LIB.TableScan;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -192,7 +191,7 @@ namespace DALVIRIO
             switch(_masterLogic.ActiveStep)
                 {
                     case GameStep.ReadyToStart:
-                        RefreshAppTitle(_gamePlay.Title); break;
+                        RefreshAppTitle(_masterLogic._gamePlay.Title); break;
 
                     case GameStep.NoGame:
                         RefreshAppTitle("");

@@ -352,6 +352,18 @@ namespace Evtanix.WebSocket
             //
 
             #region Help methods.
+            /// <summary>
+            /// Reads a big-endian unsigned integer of T's size (UInt16 or UInt64) at position.
+            /// </summary>
+            private static T _convert<T>(byte[] buffer, uint position)
+            {
+                int size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(T));
+                UInt64 value = 0;
+                for (int i = 0; i < size; i++)
+                    value = (value << 8) | buffer[position + i];
+                return (T)Convert.ChangeType(value, typeof(T));
+            }
+
             private void changeBit(bool b, ref UInt16 val, UInt16 pattern)
             {
                 if (b)	setBit(ref val, pattern);

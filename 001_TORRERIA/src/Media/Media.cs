@@ -6,7 +6,6 @@ using System.Security;
 using System.Security.Permissions;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
-using WMPLib;
 namespace Media
 {
     /// <summary>

@@ -78,7 +78,25 @@ namespace TORRERIA
 	//3loi 
 	loi_r1 = 32768 + 1,
 	loi_r2 = 32768 + 16,
-	loi_r3 = 32768 + 256
+	loi_r3 = 32768 + 256,
+
+       // names the callers use for the tiles above
+       ND = aucun,
+       Undefined = neutre,
+       t1_Law = loi_r1,
+       t2_Law = loi_r2,
+       t3_Law = loi_r3,
+       Law_Red = loi_r1,
+       Law_Green = loi_r2,
+       Law_Blue = loi_r3,
+       Out_Wall_East = mur_E,
+       Out_Wall_West = mur_O,
+       Out_Wall_North = mur_N,
+       Out_Wall_South = mur_S,
+       Pothole = nid2poule,
+       Energiser_1 = clef_1rep,
+       Energiser_2 = clef_2rep,
+       Board_Swap = action
     }
     /// <summary>
     /// Runs counterclockwise from East. None is 8, so reordering changes values.
@@ -94,5 +112,14 @@ namespace TORRERIA
         South,
         SouthEast,
         None,
+
+        // names the callers use for the directions above
+        N = North,
+        E = East,
+        S = South,
+        W = West,
+        C = None,
+        Out = None,
+        Invalid = None,
     }
 }

@@ -659,8 +659,8 @@ namespace DALVIRIO.Logic
         /// <summary>
         /// Relays msg to the replica boards, tagged with round, slot and sequence; round 3 at slot
         /// 2 gives step "3.2." followed by the sequence number. Nothing is sent when replicators
-        /// are off, outside the quest, or when the pilot channel state is not strictly between
-        /// Disconnected and Undetermined. The call lasts at least PilotChannelTimealive ms because
+        /// are off, outside the quest, or when no replica is connected (the pilot channel state is not
+        /// strictly between Listen and Disconnected). The call lasts at least PilotChannelTimealive ms because
         /// both tasks are awaited. If both are not done within PilotChannelTimeout, or the send
         /// failed, the send is cancelled and the game is paused.
         /// </summary>
@@ -682,7 +682,7 @@ namespace DALVIRIO.Logic
                 if (this._gamePlay.Prefs.Replicators_OnOff && this.Sequence >= GameSequenceStep.QuestStart && this.Sequence < GameSequenceStep.Finalisation)
                 {
                     PilotChannelServer pilotChan = MainApp.PilotChannelServer;
-                    if (pilotChan.State > PilotChannelProtocol.PcState.Disconnected && pilotChan.State < PilotChannelProtocol.PcState.Undetermined)
+                    if (pilotChan.State > PilotChannelIndicatorStates.Listen && pilotChan.State < PilotChannelIndicatorStates.Disconnected)
                     {
                         string gameStepString = string.Format("{0}.{1}.{2}", TourDeJeu, (int)CurrentCartIdx, (int)_gameSequence);
                         string xmlStr = string.Format("<Pilot step=\"{0}\">{1}</Pilot>", gameStepString, msg);
@@ -1285,7 +1285,7 @@ namespace DALVIRIO.Logic
                 if (anWsConn.isUnlinked && performSequence == new ASequence(this.GameSequence_RoundRequireCartouche))
                     return;
 
-                performSequence(anWsConn, i);
+                performSequence((IStrategy)anWsConn, i);
                 return;
             };
 

@@ -1,4 +1,3 @@
-using DR2DSTG_LIB.Logic;
 using DR2DSTG_LIB.Strategy;
 
 namespace DALVIRIO.Logic

@@ -25,6 +25,10 @@ namespace TORRERIA.PilotChannel
         ConnectedReceiving = ConnectedSent+1,
         ConnectedReceived = ConnectedReceiving+1,
         Disconnected = ConnectedReceived+1,
-        ShutDown = Disconnected+1
+        ShutDown = Disconnected+1,
+
+        // names MainView uses for the states above
+        NoChannel = Off,
+        UnixSocket = Listen
     }
 }

@@ -256,8 +256,10 @@ namespace TORRERIA.PilotChannel
                         RaisePilotChannelEvent(new PilotChannelEventArgs(PilotChannelIndicatorStates.ConnectedSent, msg));
                         
                         // This blocks until the client has read every byte. Sent has already been
-                        // raised before the bytes are consumed.
-                        _pipeServerStream.WaitForPipeDrain();
+                        // raised before the bytes are consumed. Where draining is not supported
+                        // (Mono), the bytes are flushed instead.
+                        try { _pipeServerStream.WaitForPipeDrain(); }
+                        catch (PlatformNotSupportedException) { _pipeServerStream.Flush(); }
 
                         RaisePilotChannelEvent(new PilotChannelEventArgs(PilotChannelIndicatorStates.ConnectedNoOperation, msg: null));
                     }

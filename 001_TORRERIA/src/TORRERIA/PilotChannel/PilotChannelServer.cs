@@ -5,17 +5,16 @@ using System.Threading.Tasks;
 
 namespace TORRERIA.PilotChannel
 {
-    public enum PilotChannelIndicatorStates { Off, ConnectedNoOperation, Connected, Disconnected};
 
     public class PilotChannelEventArgs : EventArgs
     {
         public PilotChannelIndicatorStates State { get; protected set; }
         public string Message { get; protected set; }
 
-        public PilotChannelEventArgs(PilotChannelIndicatorStates indState, string message=null)
+        public PilotChannelEventArgs(PilotChannelIndicatorStates indState, string msg=null)
         {
             State = indState;
-            Message = message;
+            Message = msg;
         }
     }
 

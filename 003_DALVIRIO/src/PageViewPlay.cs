@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace DALVIRIO
+{
+    public class PageViewPlay : UserControl
+    {
+    }
+}

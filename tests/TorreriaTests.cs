@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using TORRERIA;
+using TORRERIA.AnR;
+using TORRERIA.PilotChannel;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DR2D.Tests
+{
+    public class TilesCatalogueTests
+    {
+        [Fact]
+        public void KeyOrLabelGivesTheTypeAndEveryCataloguedTypeHasAnImage()
+        {
+            Assert.Equal(TileType.conv_eSsN, TilesDef.GetTypeFromKey("conv-eSsN"));
+            Assert.Equal(TileType.conv_eSsN, TilesDef.GetTypeFromKey("Cnvyr S:N"));
+            Assert.Equal(TileType.aucun, TilesDef.GetTypeFromKey("no such tile"));
+            Assert.False(TilesDef.existsTypeFromKey("no such tile"));
+
+            int catalogued = 0;
+            foreach (TileType tt in Enum.GetValues(typeof(TileType)).Cast<TileType>().Distinct().Where(t => t != TileType.aucun))
+            {
+                string name;
+                try { name = TilesDef.GetImageNameFromType(tt); }
+                catch (InvalidOperationException) { continue; }
+                Assert.NotNull(TilesDef.GetImageFromType(tt));
+                catalogued++;
+            }
+            Assert.Equal(46, catalogued);
+            Assert.NotNull(TilesDef.GetLaserDamageImage());
+        }
+
+        [Fact]
+        public void EntryAndExitSidesAndWallLists()
+        {
+            var pair = TilesDef.GetCardinalPairFromType(TileType.conv_eNOsE);
+            Assert.Same(Cardinal.NorthWest, pair.Item1);
+            Assert.Same(Cardinal.East, pair.Item2);
+            Assert.Equal(Windrose.West, Cardinal.West.toWindrose());
+
+            Assert.Contains(TileType.mur_NE, TilesOf.NorthWalls);
+            Assert.Contains(TileType.mur_NE, TilesOf.EastWalls);
+            Assert.Contains(TileType.murLaser_NS, TilesOf.NorthWalls);
+            Assert.DoesNotContain(TileType.mur_S, TilesOf.NorthWalls);
+            Assert.DoesNotContain(TileType.loi_r3, TilesOf.AllWalls);
+            Assert.Contains(TileType.mur_NESO, TilesOf.WestWalls);
+        }
+    }
+
+    public class TranslationTests
+    {
+        const string Ts = "<?xml version=\"1.0\" encoding=\"utf-8\"?><TS version=\"2.1\" language=\"fr_FR\"><context><name>T</name>"
+            + "<message><source>LB_T_FORM</source><translation>Fenêtre</translation></message>"
+            + "<message><source>LB_T_BUTTON</source><translation>Bouton\\nsuite</translation></message>"
+            + "<message><source>LB_T_ITEM</source><translation>Élément</translation></message>"
+            + "<message><source>LB_T_TIP</source><translation>Astuce</translation></message>"
+            + "</context></TS>";
+
+        [Fact]
+        public void TranslatorLoadsATsTextAndDynTransTranslatesAForm()
+        {
+            Translator translator = new Translator();
+            Assert.True(translator.loadTranslations(Encoding.UTF8.GetBytes(Ts)));
+            Assert.Equal("fr_FR", translator.langId);
+            Assert.Equal("T", translator.dictionary["LB_T_ITEM"].context);
+
+            DynTrans.installTranslator(translator);
+            try
+            {
+                using (Form form = new Form() { Text = "LB_T_FORM" })
+                {
+                    Panel panel = new Panel();
+                    Button button = new Button() { Text = "LB_T_BUTTON" };
+                    panel.Controls.Add(button);
+                    ToolStrip strip = new ToolStrip();
+                    ToolStripMenuItem item = new ToolStripMenuItem("LB_T_ITEM") { ToolTipText = "LB_T_TIP" };
+                    ToolStripMenuItem sub = new ToolStripMenuItem("LB_T_FORM");
+                    item.DropDownItems.Add(sub);
+                    strip.Items.Add(item);
+                    form.Controls.Add(panel);
+                    form.Controls.Add(strip);
+
+                    DynTrans.retranslateForm(form);
+
+                    Assert.Equal("Fenêtre", form.Text);
+                    Assert.Equal("Bouton\nsuite", button.Text);
+                    Assert.Equal("Élément", item.Text);
+                    Assert.Equal("Astuce", item.ToolTipText);
+                    Assert.Equal("Fenêtre", sub.Text);
+                    Assert.Equal("LB_UNKNOWN", DynTrans.dynTR("LB_UNKNOWN"));
+                }
+            }
+            finally { DynTrans.removeTranslator(translator); }
+        }
+    }
+
+    public class PilotChannelTests
+    {
+        [Fact]
+        public async Task AReplicaReceivesAMessageAndTheServerWaitEndsOnItsOk()
+        {
+            PilotChannelServer server = new PilotChannelServer();
+            List<PilotChannelIndicatorStates> states = new List<PilotChannelIndicatorStates>();
+            server.SomethingHasChanged += (s, e) => { lock (states) states.Add(e.State); };
+            await server.StartAsync();
+            PilotChannelClient client = null;
+            try
+            {
+                client = new PilotChannelClient();
+                Assert.True(SpinWait.SpinUntil(() => server.State == PilotChannelIndicatorStates.Connecting, 10000));
+
+                Task<Exception> send = server.SendThenWaitForAckAsync("<Pilot step=\"1.1.7\"/>", CancellationToken.None);
+                Assert.True(send.Wait(10000));
+                Assert.Null(send.Result);
+                Assert.True(SpinWait.SpinUntil(() => { lock (states) return states.Contains(PilotChannelIndicatorStates.ConnectedReceived); }, 5000));
+                lock (states)
+                {
+                    Assert.Equal(PilotChannelIndicatorStates.Listen, states[0]);
+                    Assert.True(states.IndexOf(PilotChannelIndicatorStates.Connecting) < states.IndexOf(PilotChannelIndicatorStates.ConnectedSending));
+                    Assert.True(states.IndexOf(PilotChannelIndicatorStates.ConnectedSent) < states.IndexOf(PilotChannelIndicatorStates.ConnectedReceived));
+                }
+            }
+            finally
+            {
+                if (client != null) client.StopAsync();
+                await server.StopAsync();
+            }
+        }
+
+        [Fact]
+        public async Task ASendWithNoChannelReturnsAnException()
+        {
+            PilotChannelServer server = new PilotChannelServer();
+            Exception ex = await server.SendThenWaitForAckAsync("<Pilot/>", CancellationToken.None);
+            Assert.IsType<InvalidOperationException>(ex);
+        }
+    }
+
+    public class LocationAndAnRRulesTests
+    {
+        [Fact]
+        public void LocationsAreEqualByValue()
+        {
+            Location a = new Location(3, 4);
+            HashSet<Location> set = new HashSet<Location>() { a, new Location(3, 4) };
+            Assert.Single(set);
+            Assert.Contains(new Location(a), set);
+            Assert.True(a == new Location(3, 4));
+            Assert.False(a == null);
+            Assert.True(a != null);
+            Location none = null;
+            Assert.True(none == null);
+            Assert.Equal("[3 4]", a.ToString());
+        }
+
+        [Theory]
+        [InlineData(Windrose.East, 6, 5)]
+        [InlineData(Windrose.NorthEast, 6, 4)]
+        [InlineData(Windrose.North, 5, 4)]
+        [InlineData(Windrose.NorthWest, 4, 4)]
+        [InlineData(Windrose.West, 4, 5)]
+        [InlineData(Windrose.SouthWest, 4, 6)]
+        [InlineData(Windrose.South, 5, 6)]
+        [InlineData(Windrose.SouthEast, 6, 6)]
+        [InlineData(Windrose.None, 5, 5)]
+        public void MoveGoesOneSquareYGrowingSouthward(Windrose wr, int x, int y)
+        {
+            Location loc = new Location(5, 5);
+            loc.Move(wr);
+            Assert.Equal(new Location((ushort)x, (ushort)y), loc);
+        }
+
+        static bool IsMove(AnRType a) => ((int)a & 0x2100) == 0x2100;
+        static bool IsRotation(AnRType a) => ((int)a & 0x2E00) >= 0x2200;
+        static bool IsPush(AnRType a) => ((int)a & 0x8140) == 0x8140;
+        static bool IsConvey(AnRType a) => ((int)a & 0x8420) == 0x8420;
+        static bool IsConveyTurn(AnRType a) => ((int)a & 0x84C0) >= 0x8440 && !IsPush(a) && !IsConvey(a);
+
+        [Fact]
+        public void AliasesShareTheEffectAndEachNameFallsInOneFamily()
+        {
+            Assert.Equal(AnRType.IDoneMyQuest, AnRType.Enrichment_QuestAchieved);
+            Assert.Equal(AnRType.Walk, AnRType.Move_Ahead);
+            Assert.Equal(AnRType.SautGoM22, AnRType.Push_Left);
+            Assert.Equal(AnRType.RiquiquiDrt, AnRType.VIREUR_D_ANGLE_45_DX);
+
+            Assert.True(IsConvey(AnRType.Convey_Left));
+            Assert.False(IsPush(AnRType.Convey_Left) || IsMove(AnRType.Convey_Left) || IsRotation(AnRType.Convey_Left) || IsConveyTurn(AnRType.Convey_Left));
+            foreach (AnRType a in new[] { AnRType.Walk, AnRType.WalkBwd, AnRType.SautGoP45Av })
+                Assert.True(IsMove(a) && !IsRotation(a) && !IsPush(a) && !IsConvey(a));
+            foreach (AnRType a in new[] { AnRType.RotLeft, AnRType.RiquiquiGch })
+                Assert.True(IsRotation(a) && !IsMove(a));
+            Assert.True(IsPush(AnRType.Push_Right) && !IsConvey(AnRType.Push_Right) && !IsConveyTurn(AnRType.Push_Right));
+            Assert.True(IsConveyTurn(AnRType.Convey_TurnLeft) && IsConveyTurn(AnRType.Convey_TurnRight));
+            foreach (AnRType a in new[] { AnRType.Hustle_Wall, AnRType.Laser_Front, AnRType.Pothole, AnRType.Enrichment_LawBlue, AnRType.IDoneMyQuest })
+                Assert.False(IsMove(a) || IsRotation(a) || IsPush(a) || IsConvey(a) || IsConveyTurn(a));
+            Assert.True(Enum.GetValues(typeof(AnRType)).Cast<int>().All(v => v <= 0xFFFF));
+
+            Assert.Equal((Windrose)6, AnR.GetWindroseFrom(AnRType.Push_Front));
+            Assert.Equal((Windrose)0, AnR.GetWindroseFrom(AnRType.Convey_Left));
+        }
+    }
+}
