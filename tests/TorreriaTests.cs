@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using TORRERIA;
 using TORRERIA.AnR;
 using TORRERIA.PilotChannel;
+using DALVIRIO;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -74,28 +75,32 @@ namespace DR2D.Tests
             DynTrans.installTranslator(translator);
             try
             {
-                using (Form form = new Form() { Text = "LB_T_FORM" })
+                // Forms are made on the program's UI thread, the one every test shares.
+                RunningProgram.OnUI(() =>
                 {
-                    Panel panel = new Panel();
-                    Button button = new Button() { Text = "LB_T_BUTTON" };
-                    panel.Controls.Add(button);
-                    ToolStrip strip = new ToolStrip();
-                    ToolStripMenuItem item = new ToolStripMenuItem("LB_T_ITEM") { ToolTipText = "LB_T_TIP" };
-                    ToolStripMenuItem sub = new ToolStripMenuItem("LB_T_FORM");
-                    item.DropDownItems.Add(sub);
-                    strip.Items.Add(item);
-                    form.Controls.Add(panel);
-                    form.Controls.Add(strip);
+                    using (Form form = new Form() { Text = "LB_T_FORM" })
+                    {
+                        Panel panel = new Panel();
+                        Button button = new Button() { Text = "LB_T_BUTTON" };
+                        panel.Controls.Add(button);
+                        ToolStrip strip = new ToolStrip();
+                        ToolStripMenuItem item = new ToolStripMenuItem("LB_T_ITEM") { ToolTipText = "LB_T_TIP" };
+                        ToolStripMenuItem sub = new ToolStripMenuItem("LB_T_FORM");
+                        item.DropDownItems.Add(sub);
+                        strip.Items.Add(item);
+                        form.Controls.Add(panel);
+                        form.Controls.Add(strip);
 
-                    DynTrans.retranslateForm(form);
+                        DynTrans.retranslateForm(form);
 
-                    Assert.Equal("Fenêtre", form.Text);
-                    Assert.Equal("Bouton\nsuite", button.Text);
-                    Assert.Equal("Élément", item.Text);
-                    Assert.Equal("Astuce", item.ToolTipText);
-                    Assert.Equal("Fenêtre", sub.Text);
-                    Assert.Equal("LB_UNKNOWN", DynTrans.dynTR("LB_UNKNOWN"));
-                }
+                        Assert.Equal("Fenêtre", form.Text);
+                        Assert.Equal("Bouton\nsuite", button.Text);
+                        Assert.Equal("Élément", item.Text);
+                        Assert.Equal("Astuce", item.ToolTipText);
+                        Assert.Equal("Fenêtre", sub.Text);
+                        Assert.Equal("LB_UNKNOWN", DynTrans.dynTR("LB_UNKNOWN"));
+                    }
+                });
             }
             finally { DynTrans.removeTranslator(translator); }
         }
@@ -104,17 +109,17 @@ namespace DR2D.Tests
     public class PilotChannelTests
     {
         [Fact]
-        public async Task AReplicaReceivesAMessageAndTheServerWaitEndsOnItsOk()
+        public void AReplicaReceivesAMessageAndTheServerWaitEndsOnItsOk()
         {
-            PilotChannelServer server = new PilotChannelServer();
+            // The program's own server, started with the program.
+            PilotChannelServer server = RunningProgram.RestartPilotChannel();
             List<PilotChannelIndicatorStates> states = new List<PilotChannelIndicatorStates>();
-            server.SomethingHasChanged += (s, e) => { lock (states) states.Add(e.State); };
-            await server.StartAsync();
-            PilotChannelClient client = null;
+            PilotChannelEventHandler record = (s, e) => { lock (states) states.Add(e.State); };
+            server.SomethingHasChanged += record;
+            PilotChannelClient client = new PilotChannelClient();
             try
             {
-                client = new PilotChannelClient();
-                Assert.True(SpinWait.SpinUntil(() => server.State == PilotChannelIndicatorStates.Connecting, 10000));
+                Assert.True(SpinWait.SpinUntil(() => { lock (states) return states.Contains(PilotChannelIndicatorStates.Connecting); }, 10000));
 
                 Task<Exception> send = server.SendThenWaitForAckAsync("<Pilot step=\"1.1.7\"/>", CancellationToken.None);
                 Assert.True(send.Wait(10000));
@@ -122,15 +127,17 @@ namespace DR2D.Tests
                 Assert.True(SpinWait.SpinUntil(() => { lock (states) return states.Contains(PilotChannelIndicatorStates.ConnectedReceived); }, 5000));
                 lock (states)
                 {
-                    Assert.Equal(PilotChannelIndicatorStates.Listen, states[0]);
                     Assert.True(states.IndexOf(PilotChannelIndicatorStates.Connecting) < states.IndexOf(PilotChannelIndicatorStates.ConnectedSending));
                     Assert.True(states.IndexOf(PilotChannelIndicatorStates.ConnectedSent) < states.IndexOf(PilotChannelIndicatorStates.ConnectedReceived));
                 }
             }
             finally
             {
-                if (client != null) client.StopAsync();
-                await server.StopAsync();
+                // The replica sees its stop between messages: the server drops the pipe, then
+                // listens again for the other tests.
+                client.StopAsync();
+                server.SomethingHasChanged -= record;
+                RunningProgram.RestartPilotChannel();
             }
         }
 

@@ -228,11 +228,11 @@ namespace DALVIRIO
 
 
 
-            // The game is terminated, then closed, and the form is disposed only after both have
-            // finished.
+            // The game is terminated, then closed, and the form is closed (which disposes it and
+            // ends Application.Run, under Mono too) only after both have finished.
             await _masterLogic.terminateTheGameAsync();
             await _masterLogic.closeTheGameAsync();
-            this.Dispose();
+            this.Close();
 
 
         }
