@@ -41,7 +41,7 @@ namespace DR2D.Tests
         {
             StopGame();
             RunningProgram.OnUI(() => Page.LoadGameAsync(gameFilePath));
-            Assert.True(SpinWait.SpinUntil(() => Logic.ActiveStep == GameStep.Connecting || (Logic.ActiveStep == GameStep.NoGame && Message != ""), 20000));
+            Assert.True(SpinWait.SpinUntil(() => (Logic.ActiveStep == GameStep.Connecting && MainApp.PlayersHub.isTheHubOpened) || (Logic.ActiveStep == GameStep.NoGame && Message != ""), 20000));
         }
 
         public static T Control<T>(string name)
@@ -180,7 +180,7 @@ namespace DR2D.Tests
 
                 PlayPage.Click("_stop");
                 PlayPage.WaitFor(() => PlayPage.Logic.ActiveStep == GameStep.NoGame, 30000);
-                Assert.Null(PlayPage.Logic._gamePlay);
+                PlayPage.WaitFor(() => PlayPage.Logic._gamePlay == null);
             }
             finally { PlayPage.StopGame(); }
         }

@@ -190,7 +190,7 @@ namespace DALVIRIO
         {
             GameStep step = Logic.ActiveStep;
             _load.Enabled = step == GameStep.NoGame;
-            _addIA.Enabled = _addReplay.Enabled = _start.Enabled = step == GameStep.Connecting;
+            _addIA.Enabled = _addReplay.Enabled = _start.Enabled = step == GameStep.Connecting && Hub.isTheHubOpened;
             _pause.Enabled = Logic.isGamePausable;
             _continue.Enabled = _step.Enabled = Logic.isPaused;
             _stop.Enabled = step != GameStep.NoGame;

@@ -29,6 +29,8 @@ namespace Evtanix.WebSocket
         public WebSocketServer(string uri)
         {
             _listener = new TcpListener(IPAddress.Any, new Uri(uri).Port);
+            // The players hub reopens the same port for every game.
+            _listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         }
 
         public void Start()

@@ -376,7 +376,7 @@ namespace DALVIRIO.Logic
 
         /// <summary>
         /// Starts only from ReadyToStart. The sequencer runs on its own task with a fresh
-        /// cancellation source.
+        /// cancellation source; that task ends when the sequencer does, so terminating waits for it.
         /// </summary>
         public async Task startTheGameAsync()
         {
@@ -385,7 +385,7 @@ namespace DALVIRIO.Logic
                 if (ActiveStep == GameStep.ReadyToStart)
                 {
                     _gameCToken = new CancellationTokenSource();
-                    _gameTask = new Task(() => { GameSequencer(_gameCToken.Token); }, _gameCToken.Token);
+                    _gameTask = new Task(() => { GameSequencer(_gameCToken.Token).Wait(); }, _gameCToken.Token);
                     _gameTask.Start();
                     _gameTask.ContinueWith((t) =>
                     {
@@ -1294,7 +1294,7 @@ namespace DALVIRIO.Logic
             Console.WriteLine($"yep!");
         }
 
-        public async void GameSequencer(CancellationToken ct)
+        public async Task GameSequencer(CancellationToken ct)
         {
             CurrentCartIdx = CartIdx.none;
             bool questAchievedThisRound = false;
