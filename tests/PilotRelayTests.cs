@@ -33,7 +33,7 @@ namespace DR2D.Tests
             {
                 PlayPage.WaitFor(() => server.State == PilotChannelIndicatorStates.ConnectedNoOperation || server.State == PilotChannelIndicatorStates.Connecting);
                 StartPilotedGame();
-                PlayPage.WaitFor(() => PlayPage.Logic.TourDeJeu >= 3, 60000);
+                PlayPage.WaitForRound(3);
                 Assert.Equal(GameStep.Running, PlayPage.Logic.ActiveStep);
                 string received = replicaConsole.ToString();
                 Assert.Matches("<Pilot step=\"1\\.0\\.[0-9]+\"><Mcnd01 spacialPosition=\"\\[[0-9] [0-9]\\] [A-Za-z]+\" />", received);
@@ -59,7 +59,7 @@ namespace DR2D.Tests
             try
             {
                 StartPilotedGame();
-                PlayPage.WaitFor(() => PlayPage.Logic.TourDeJeu >= 2, 60000);
+                PlayPage.WaitForRound(2);
                 Assert.Equal(GameStep.Running, PlayPage.Logic.ActiveStep);
                 Assert.False(sent);
             }
@@ -81,7 +81,7 @@ namespace DR2D.Tests
             try
             {
                 StartPilotedGame();
-                PlayPage.WaitFor(() => PlayPage.Logic.TourDeJeu >= 1);
+                PlayPage.WaitForRound(1);
                 DateTime questStarted = DateTime.Now;
                 PlayPage.WaitFor(() => PlayPage.Logic.ActiveStep == GameStep.Paused, 30000);
                 Assert.True(DateTime.Now - questStarted >= TimeSpan.FromMilliseconds(2000));

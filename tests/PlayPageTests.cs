@@ -78,6 +78,15 @@ namespace DR2D.Tests
             WaitFor(() => Logic.ActiveStep == GameStep.NoGame, 30000);
         }
 
+        /// <summary>
+        /// Waits until the game under way has reached round n (TourDeJeu keeps the last game's
+        /// count until the quest starts).
+        /// </summary>
+        public static void WaitForRound(uint n, int ms = 60000)
+        {
+            WaitFor(() => Logic.Sequence > GameSequenceStep.QuestStart && Logic.TourDeJeu >= n, ms);
+        }
+
         public static List<Player> Players { get { return MainApp.PlayersHub.Players.Values.ToList(); } }
     }
 
@@ -160,7 +169,7 @@ namespace DR2D.Tests
                 string replay = Directory.GetFiles(replays, "mcnd01.xgr", SearchOption.AllDirectories).Single();
                 long length = new FileInfo(replay).Length;
 
-                PlayPage.WaitFor(() => PlayPage.Logic.TourDeJeu >= 3, 60000);
+                PlayPage.WaitForRound(3);
                 Assert.True(PlayPage.Players.Any(p => p.LocXY != start[p.UniqueId]));
                 Assert.True(new FileInfo(replay).Length > length);
 

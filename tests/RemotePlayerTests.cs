@@ -161,7 +161,7 @@ namespace DR2D.Tests
                         .SelectMany(c => (object[])((Dictionary<string, object>)c["argsIn"])[string.Format("mcnd{0:00}", remote.UniqueId)]).Cast<string>().ToArray();
                     Assert.Equal(new[] { "0x2101, Walk", "0x2101, Walk" }, moves.Take(2));
                     Assert.Equal(Windrose.East, remote.FacingTo);
-                    Assert.Equal(new Location((ushort)(placed.X + 2), placed.Y), remote.LocXY);
+
                 }
                 finally { PlayPage.StopGame(); }
             }

@@ -25,8 +25,9 @@ namespace DALVIRIO
                 System.Windows.Forms.Application.EnableVisualStyles();
                 System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
                 var mnw = new DALVIRIO.MainView();
-                // The pilot channel starts once the window exists, which shows its state.
-                PilotChannelServer.SomethingHasChanged += (sdr, pcea) => mnw.RefreshPilotChannelIndicator(pcea.State);
+                // The pilot channel starts once the window exists, which shows its states in the
+                // order they come.
+                PilotChannelServer.SomethingHasChanged += (sdr, pcea) => mnw.RefreshPilotChannelIndicator(pcea.State).Wait();
                 mnw.Load += async (sdr, ea) => await PilotChannelServer.StartAsync();
                 // Settings is assigned only after MainView is constructed, so code run from the
                 // MainView constructor still sees it as null.
