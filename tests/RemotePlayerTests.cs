@@ -159,7 +159,8 @@ namespace DR2D.Tests
                     PlayPage.WaitFor(() => round >= 3, 60000);
                     string[] moves = client.Calls.Where(c => (string)c["seq"] == "RoundRobotMovement")
                         .SelectMany(c => (object[])((Dictionary<string, object>)c["argsIn"])[string.Format("mcnd{0:00}", remote.UniqueId)]).Cast<string>().ToArray();
-                    Assert.Equal(new[] { "0x2101, Walk", "0x2101, Walk" }, moves.Take(2));
+                    // The robot's record also lists the pushes the IA gives it.
+                    Assert.Equal(2, moves.Count(m => m == "0x2101, Walk"));
                     Assert.Equal(Windrose.East, remote.FacingTo);
 
                 }
