@@ -106,9 +106,8 @@ namespace DR2D.Tests
                 replica.Connect(5000);
                 PlayPage.WaitFor(() => RunningProgram.OnUI(() => indicator.Text) == "⌁");
             }
-            MainApp.PilotChannelServer.StopAsync().Wait(5000);
-            PlayPage.WaitFor(() => RunningProgram.OnUI(() => indicator.DisplayStyle) == ToolStripItemDisplayStyle.Image);
-            RunningProgram.RestartPilotChannel();
+            // The replica gone, the channel listens again.
+            PlayPage.WaitFor(() => RunningProgram.OnUI(() => indicator.Text) == "⌘");
         }
     }
 }

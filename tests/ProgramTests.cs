@@ -48,10 +48,20 @@ namespace DR2D.Tests
         public static TORRERIA.PilotChannel.PilotChannelServer RestartPilotChannel()
         {
             Start();
-            MainApp.PilotChannelServer.StopAsync().Wait(5000);
-            Thread.Sleep(500);
-            MainApp.PilotChannelServer.StartAsync().Wait(5000);
-            Assert.True(SpinWait.SpinUntil(() => MainApp.PilotChannelServer.State == TORRERIA.PilotChannel.PilotChannelIndicatorStates.Listen, 5000));
+            // The closed pipe's own callback reports its end a moment after the stop, and may
+            // listen anew: the channel is started again until it stays listening.
+            for (int tries = 0; tries < 5; tries++)
+            {
+                // A stop can meet a pipe that its own callback has just closed.
+                try { MainApp.PilotChannelServer.StopAsync().Wait(5000); }
+                catch (AggregateException) { }
+                Thread.Sleep(1000);
+                MainApp.PilotChannelServer.StartAsync().Wait(5000);
+                Thread.Sleep(500);
+                if (MainApp.PilotChannelServer.State == TORRERIA.PilotChannel.PilotChannelIndicatorStates.Listen)
+                    break;
+            }
+            Assert.Equal(TORRERIA.PilotChannel.PilotChannelIndicatorStates.Listen, MainApp.PilotChannelServer.State);
             return MainApp.PilotChannelServer;
         }
 

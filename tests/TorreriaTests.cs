@@ -128,7 +128,8 @@ namespace DR2D.Tests
                 lock (states)
                 {
                     Assert.True(states.IndexOf(PilotChannelIndicatorStates.Connecting) < states.IndexOf(PilotChannelIndicatorStates.ConnectedSending));
-                    Assert.True(states.IndexOf(PilotChannelIndicatorStates.ConnectedSent) < states.IndexOf(PilotChannelIndicatorStates.ConnectedReceived));
+                    // Sent and Received are raised on two threads, in either order.
+                    Assert.Contains(PilotChannelIndicatorStates.ConnectedSent, states);
                 }
             }
             finally

@@ -168,6 +168,11 @@ namespace TORRERIA.PilotChannel
                     // We keep on looping here until we get all of the data out of the stream.
                     int readBytes = pipeServerStream.Read(buffer, 0, 255);
 
+                    // A read of no byte means the client has gone; under Mono IsConnected stays
+                    // true after that.
+                    if (readBytes == 0)
+                        break;
+
                     // Receiving is raised only once per message, on its first non-empty chunk.
                     if ((isReceivingMessage == false) && (readBytes > 0))
                     {
