@@ -88,6 +88,7 @@ namespace DALVIRIO
         {
             for (int i = 0; i < _columns.Length; i++)
                 _players.Columns[i].Text = DynTrans.dynTR(_columns[i]);
+            RefreshAll();
         }
 
         /// <summary>
