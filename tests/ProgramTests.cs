@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using DALVIRIO;
@@ -74,14 +75,25 @@ namespace DR2D.Tests
 
         public static T OnUI<T>(Func<T> func) { return (T)View.Invoke(func); }
 
+        static TORRERIA.PilotChannel.PilotChannelClient _replica;
+
         /// <summary>
-        /// The child process: prints the window's texts, quits with the ※ item, and tells whether
-        /// the program's Main has returned.
+        /// The child process: prints the window's texts, quits with the ※ item (with "connected",
+        /// once a replica has connected), and tells whether the program's Main has returned.
+        /// With "replica", it is a replica board instead, which ends once the program has gone.
         /// </summary>
         public static int Main(string[] args)
         {
+            if (args.Length > 0 && args[0] == "replica")
+            {
+                _replica = new TORRERIA.PilotChannel.PilotChannelClient();
+                SpinWait.SpinUntil(() => _replica.State != TORRERIA.PilotChannel.PilotChannelIndicatorStates.Off);
+                return 0;
+            }
             Console.WriteLine("TITLE " + OnUI(() => View.Text));
             Console.WriteLine("ITEMS " + OnUI(() => Field<ToolStripMenuItem>("toolStripMenuItem14").ToolTipText + "|" + Field<ToolStripMenuItem>("toolStripMenuItem12").Text));
+            if (args.Length > 0 && args[0] == "connected")
+                Assert.True(SpinWait.SpinUntil(() => MainApp.PilotChannelServer.State == TORRERIA.PilotChannel.PilotChannelIndicatorStates.Connecting, 20000));
             OnUI(() => Field<ToolStripMenuItem>("toolStripMenuItem14").PerformClick());
             bool ended = SpinWait.SpinUntil(() => !_mainThread.IsAlive, 10000);
             Console.WriteLine("MAIN ENDED " + ended + " " + _view.IsDisposed);
@@ -91,22 +103,60 @@ namespace DR2D.Tests
 
     public class ProgramStartTests
     {
-        [Fact]
-        public void TheMainWindowOpensInFrenchAndQuittingEndsTheProgram()
+        static Process StartChild(string mode)
         {
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + new Uri(typeof(RunningProgram).Assembly.CodeBase).LocalPath + "\"")
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + new Uri(typeof(RunningProgram).Assembly.CodeBase).LocalPath + "\" " + mode)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             };
-            using (Process child = Process.Start(psi))
+            return Process.Start(psi);
+        }
+
+        /// <summary>
+        /// Waits for a child to end (it is killed if it does not) and gives what it printed.
+        /// </summary>
+        static string OutputOnEnd(Process child, int timeoutMs)
+        {
+            Task<string> output = child.StandardOutput.ReadToEndAsync();
+            bool ended = child.WaitForExit(timeoutMs);
+            if (!ended) child.Kill();
+            Assert.True(ended);
+            return output.Result;
+        }
+
+        [Fact]
+        public void TheMainWindowOpensInFrenchAndQuittingEndsTheProgramWithOrWithoutAReplica()
+        {
+            using (Process child = StartChild(""))
             {
-                string output = child.StandardOutput.ReadToEnd();
-                Assert.True(child.WaitForExit(30000));
+                string output = OutputOnEnd(child, 30000);
                 Assert.Contains("TITLE DR2D, la course des robots", output);
                 Assert.Contains("ITEMS Quitter|Bande son", output);
                 Assert.Contains("MAIN ENDED True True", output);
                 Assert.Equal(0, child.ExitCode);
+            }
+
+            // A replica connects once the program listens: after ※ the program ends, then the
+            // replica.
+            using (Process child = StartChild("connected"))
+            {
+                while (!child.StandardOutput.ReadLine().StartsWith("TITLE")) { }
+                using (Process replica = StartChild("replica"))
+                {
+                    try
+                    {
+                        string output = OutputOnEnd(child, 30000);
+                        Assert.Contains("MAIN ENDED True True", output);
+                        Assert.DoesNotContain("Exception", output);
+                        Assert.Equal(0, child.ExitCode);
+                        OutputOnEnd(replica, 20000);
+                    }
+                    finally
+                    {
+                        if (!replica.HasExited) replica.Kill();
+                    }
+                }
             }
         }
 

@@ -27,12 +27,19 @@ namespace DALVIRIO
                 var mnw = new DALVIRIO.MainView();
                 // The pilot channel starts once the window exists, which shows its states in the
                 // order they come.
-                PilotChannelServer.SomethingHasChanged += (sdr, pcea) => mnw.RefreshPilotChannelIndicator(pcea.State).Wait();
+                TORRERIA.PilotChannel.PilotChannelEventHandler toIndicator = (sdr, pcea) => mnw.RefreshPilotChannelIndicator(pcea.State).Wait();
+                PilotChannelServer.SomethingHasChanged += toIndicator;
                 mnw.Load += async (sdr, ea) => await PilotChannelServer.StartAsync();
                 // Settings is assigned only after MainView is constructed, so code run from the
                 // MainView constructor still sees it as null.
                 Settings = new AppSettings();
                 System.Windows.Forms.Application.Run(mnw);
+                // Once the window has gone, the pilot channel stops out of the indicator's sight,
+                // and its callback is given time to report its end: under Mono a read still
+                // pending on a replica keeps the program alive.
+                PilotChannelServer.SomethingHasChanged -= toIndicator;
+                System.Threading.Tasks.Task.Run(() => PilotChannelServer.StopAsync()).Wait();
+                System.Threading.SpinWait.SpinUntil(() => PilotChannelServer.State == TORRERIA.PilotChannel.PilotChannelIndicatorStates.ShutDown, Settings.PilotChannelTimeout);
             }
             catch (Exception exc)
             {

@@ -109,6 +109,10 @@ namespace TORRERIA.PilotChannel
             while (pipeClient.IsConnected && !cts.IsCancellationRequested)
             {
                 string serverMessage = ss.ReadString();
+                // An empty read means the server has gone; under Mono IsConnected stays true after
+                // that.
+                if (string.IsNullOrEmpty(serverMessage))
+                    break;
                 if (!string.IsNullOrEmpty(serverMessage))
                 {
                     Console.WriteLine(serverMessage);
