@@ -1,6 +1,6 @@
 // STAND-IN for Managed DirectX's Microsoft.DirectX.AudioVideoPlayback.Audio, a sound device that
 // cannot be had here. Only the members DALVIRIO's DXAudioPlayer calls: it keeps the state (playing,
-// paused, stopped) and the volume, and plays nothing.
+// paused, stopped), and plays nothing.
 using System;
 using System.IO;
 
@@ -19,21 +19,13 @@ namespace Microsoft.DirectX.AudioVideoPlayback
 {
     public class Audio : IDisposable
     {
-        public string FileName { get; private set; }
         public bool Playing { get; private set; }
         public bool Paused { get; private set; }
-        public bool Stopped { get { return !Playing && !Paused; } }
-
-        /// <summary>
-        /// Attenuation in hundredths of a decibel: 0 is full volume, -10000 silence.
-        /// </summary>
-        public int Volume { get; set; }
 
         public Audio(string fileName)
         {
             if (!File.Exists(fileName))
                 throw new DirectXException("Sound file not found: " + fileName);
-            FileName = fileName;
         }
 
         public void Play()

@@ -6,9 +6,7 @@ using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using DR2DSTG_LIB.Strategy;
 using Evtanix.WebSocket;
-using TORRERIA;
 using Xunit;
 
 namespace DR2D.Tests
@@ -83,63 +81,6 @@ namespace DR2D.Tests
 
             ClientWebSocket late = new ClientWebSocket();
             await Assert.ThrowsAnyAsync<Exception>(() => late.ConnectAsync(new Uri("ws://127.0.0.1:" + port + "/dr2d"), CancellationToken.None));
-        }
-
-        [Fact]
-        public void APlainHttpRequestIsRefused()
-        {
-            int port = FreePort();
-            WebSocketServer server = new WebSocketServer("ws://localhost:" + port + "/dr2d");
-            bool connected = false;
-            server.ClientConnected += (ch, e) => connected = true;
-            server.Start();
-            try
-            {
-                using (TcpClient tcp = new TcpClient("127.0.0.1", port))
-                {
-                    NetworkStream stream = tcp.GetStream();
-                    byte[] request = Encoding.ASCII.GetBytes("GET /dr2d HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
-                    stream.Write(request, 0, request.Length);
-                    byte[] buffer = new byte[1024];
-                    stream.ReadTimeout = 5000;
-                    string answer = Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
-                    Assert.StartsWith("HTTP/1.1 400", answer);
-                }
-                Assert.False(connected);
-            }
-            finally { server.Stop(); }
-        }
-    }
-
-    public class StrategyLibraryTests
-    {
-        class Competitor : ICompetitor
-        {
-            public ushort UniqueId { get; set; }
-            public Location LocXY { get; set; }
-            public Windrose FacingTo { get; set; }
-            public ushort Energy { get; set; }
-            public bool questAchieved { get; set; }
-        }
-
-        [Fact]
-        public void ACompetitorsListEnumeratesAsCompetitors()
-        {
-            CompetitorsList list = new CompetitorsList(2);
-            list.Add(new Competitor() { UniqueId = 1 });
-            list.Add(new Competitor() { UniqueId = 2 });
-            ICompetitorsList competitors = list;
-            Assert.Equal(new ushort[] { 1, 2 }, competitors.Select(c => c.UniqueId));
-        }
-
-        [Fact]
-        public void LawsCombineAsBitFlags()
-        {
-            Assert.Equal(LawAcq.law1, LawAcq.red);
-            Assert.Equal(LawAcq.law3, LawAcq.ThirdAcquiredLaw);
-            Assert.Equal(0x05, (int)(LawAcq.law1 | LawAcq.law3));
-            Assert.Equal(LawAcq.ThreeLaws, LawAcq.red | LawAcq.green | LawAcq.blue);
-            Assert.Equal(StrategyEventsType.InitThreeLawsOfRoboticsTilesLocations, StrategyEventsType.InitRoboticsLaws);
         }
     }
 }

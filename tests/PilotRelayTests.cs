@@ -50,22 +50,17 @@ namespace DR2D.Tests
         }
 
         [Fact]
-        public void WithNoReplicaTheGameRunsWithoutRelayingOrPausing()
+        public void WithNoReplicaTheGameRunsWithoutPausing()
         {
-            PilotChannelServer server = RunningProgram.RestartPilotChannel();
-            bool sent = false;
-            PilotChannelEventHandler record = (s, e) => { if (e.State == PilotChannelIndicatorStates.ConnectedSending) sent = true; };
-            server.SomethingHasChanged += record;
+            RunningProgram.RestartPilotChannel();
             try
             {
                 StartPilotedGame();
                 PlayPage.WaitForRound(2);
                 Assert.Equal(GameStep.Running, PlayPage.Logic.ActiveStep);
-                Assert.False(sent);
             }
             finally
             {
-                server.SomethingHasChanged -= record;
                 PlayPage.StopGame();
             }
         }

@@ -213,4 +213,30 @@ namespace DR2D.Tests
             finally { PlayPage.StopGame(); }
         }
     }
+    public class SettingsPageTests
+    {
+        [Fact]
+        public void SettingsShowTheLoadedGamesPreferencesUncheckingMusicMutesItAndQuitReturnsToPlay()
+        {
+            PlayPage.Load(PlayPage.CopyGame("sample", "sample.xgp"));
+            PageViewSettings settings = RunningProgram.Field<PageViewSettings>("_pageViewSettings");
+            Func<string, Control> control = name => (Control)typeof(PageViewSettings).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(settings);
+            CheckBox music = (CheckBox)control("_music");
+            try
+            {
+                PlayPage.Click("_settings");
+                Assert.True(RunningProgram.OnUI(() => settings.Visible && !PlayPage.Page.Visible));
+                Assert.Equal("Musique", RunningProgram.OnUI(() => music.Text));
+                Assert.True(RunningProgram.OnUI(() => music.Checked && ((CheckBox)control("_replay")).Checked));
+                Assert.Equal(5000m, RunningProgram.OnUI(() => ((NumericUpDown)control("_timeout")).Value));
+
+                RunningProgram.OnUI(() => music.Checked = false);
+                Assert.False(PlayPage.Logic._gamePlay.Prefs.AudioMusic_OnOff);
+
+                RunningProgram.OnUI(() => RunningProgram.Field<ToolStripMenuItem>("toolStripMenuItem14").PerformClick());
+                Assert.True(RunningProgram.OnUI(() => PlayPage.Page.Visible && !settings.Visible));
+            }
+            finally { PlayPage.StopGame(); }
+        }
+    }
 }

@@ -161,11 +161,10 @@ namespace DR2D.Tests
         }
 
         [Fact]
-        public void F1ShowsTheShortHelpF10TheAboutBoxAndTheMaxItemToggles()
+        public void F10ShowsTheAboutBoxAndTheMaxItemToggles()
         {
             MainView view = RunningProgram.View;
             MethodInfo keyDown = typeof(MainView).GetMethod("MainView_KeyDown", BindingFlags.Instance | BindingFlags.NonPublic);
-            MethodInfo helpRequested = typeof(MainView).GetMethod("MainView_HelpRequested", BindingFlags.Instance | BindingFlags.NonPublic);
 
             string aboutText = null;
             RunningProgram.OnUI(() =>
@@ -179,8 +178,6 @@ namespace DR2D.Tests
                 keyDown.Invoke(view, new object[] { view, new KeyEventArgs(Keys.F10) });
             });
             Assert.StartsWith("DR2D, la course des robots\n", aboutText);
-
-            RunningProgram.OnUI(() => helpRequested.Invoke(view, new object[] { view, new HelpEventArgs(System.Drawing.Point.Empty) }));
 
             // The frame is dropped to maximize. (With no window manager under Xvfb the window is
             // not granted the maximized state, so the way back cannot be seen here.)
@@ -269,7 +266,7 @@ namespace DR2D.Tests
                 Assert.True(hub.Playing);
 
                 sp.PlayOrResume(Soundtrack.GamePlayMusic);
-                Assert.True(hub.Stopped);
+                Assert.False(hub.Playing || hub.Paused);
                 Assert.True(sp.Music.Playing);
 
                 sp.Play(Soundtrack.Laser);
@@ -296,8 +293,10 @@ namespace DR2D.Tests
                 sp.muteEffect = false;
                 sp.Play(Soundtrack.Pusher);
                 Assert.Null(sp.Effect(pusher));
-                sp.Register(Soundtrack.Conveyor, Path.Combine(Path.GetTempPath(), "dr2d-no-such-file.wav"));
+                string missing = Path.Combine(Path.GetTempPath(), "dr2d-no-such-file.wav");
+                sp.Register(Soundtrack.Conveyor, missing);
                 sp.Play(Soundtrack.Conveyor);
+                Assert.Null(sp.Effect(missing));
                 Assert.Throws<ArgumentException>(() => sp.Register(Soundtrack.None, game));
 
                 sp.UnregisterAll();

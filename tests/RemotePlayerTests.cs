@@ -160,7 +160,8 @@ namespace DR2D.Tests
                     string[] moves = client.Calls.Where(c => (string)c["seq"] == "RoundRobotMovement")
                         .SelectMany(c => (object[])((Dictionary<string, object>)c["argsIn"])[string.Format("mcnd{0:00}", remote.UniqueId)]).Cast<string>().ToArray();
                     // The robot's record also lists the pushes the IA gives it.
-                    Assert.Equal(2, moves.Count(m => m == "0x2101, Walk"));
+                    // 0x2101 has four names, and any of them may follow the hex.
+                    Assert.Equal(2, moves.Count(m => m.StartsWith("0x2101, ")));
                     Assert.Equal(Windrose.East, remote.FacingTo);
 
                 }

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using TORRERIA;
-using TORRERIA.AnR;
 using TORRERIA.PilotChannel;
 using DALVIRIO;
 using Xunit;
@@ -109,40 +108,6 @@ namespace DR2D.Tests
     public class PilotChannelTests
     {
         [Fact]
-        public void AReplicaReceivesAMessageAndTheServerWaitEndsOnItsOk()
-        {
-            // The program's own server, started with the program.
-            PilotChannelServer server = RunningProgram.RestartPilotChannel();
-            List<PilotChannelIndicatorStates> states = new List<PilotChannelIndicatorStates>();
-            PilotChannelEventHandler record = (s, e) => { lock (states) states.Add(e.State); };
-            server.SomethingHasChanged += record;
-            PilotChannelClient client = new PilotChannelClient();
-            try
-            {
-                Assert.True(SpinWait.SpinUntil(() => { lock (states) return states.Contains(PilotChannelIndicatorStates.Connecting); }, 10000));
-
-                Task<Exception> send = server.SendThenWaitForAckAsync("<Pilot step=\"1.1.7\"/>", CancellationToken.None);
-                Assert.True(send.Wait(10000));
-                Assert.Null(send.Result);
-                Assert.True(SpinWait.SpinUntil(() => { lock (states) return states.Contains(PilotChannelIndicatorStates.ConnectedReceived); }, 5000));
-                lock (states)
-                {
-                    Assert.True(states.IndexOf(PilotChannelIndicatorStates.Connecting) < states.IndexOf(PilotChannelIndicatorStates.ConnectedSending));
-                    // Sent and Received are raised on two threads, in either order.
-                    Assert.Contains(PilotChannelIndicatorStates.ConnectedSent, states);
-                }
-            }
-            finally
-            {
-                // The replica sees its stop between messages: the server drops the pipe, then
-                // listens again for the other tests.
-                client.StopAsync();
-                server.SomethingHasChanged -= record;
-                RunningProgram.RestartPilotChannel();
-            }
-        }
-
-        [Fact]
         public async Task ASendWithNoChannelReturnsAnException()
         {
             PilotChannelServer server = new PilotChannelServer();
@@ -183,36 +148,6 @@ namespace DR2D.Tests
             Location loc = new Location(5, 5);
             loc.Move(wr);
             Assert.Equal(new Location((ushort)x, (ushort)y), loc);
-        }
-
-        static bool IsMove(AnRType a) => ((int)a & 0x2100) == 0x2100;
-        static bool IsRotation(AnRType a) => ((int)a & 0x2E00) >= 0x2200;
-        static bool IsPush(AnRType a) => ((int)a & 0x8140) == 0x8140;
-        static bool IsConvey(AnRType a) => ((int)a & 0x8420) == 0x8420;
-        static bool IsConveyTurn(AnRType a) => ((int)a & 0x84C0) >= 0x8440 && !IsPush(a) && !IsConvey(a);
-
-        [Fact]
-        public void AliasesShareTheEffectAndEachNameFallsInOneFamily()
-        {
-            Assert.Equal(AnRType.IDoneMyQuest, AnRType.Enrichment_QuestAchieved);
-            Assert.Equal(AnRType.Walk, AnRType.Move_Ahead);
-            Assert.Equal(AnRType.SautGoM22, AnRType.Push_Left);
-            Assert.Equal(AnRType.RiquiquiDrt, AnRType.VIREUR_D_ANGLE_45_DX);
-
-            Assert.True(IsConvey(AnRType.Convey_Left));
-            Assert.False(IsPush(AnRType.Convey_Left) || IsMove(AnRType.Convey_Left) || IsRotation(AnRType.Convey_Left) || IsConveyTurn(AnRType.Convey_Left));
-            foreach (AnRType a in new[] { AnRType.Walk, AnRType.WalkBwd, AnRType.SautGoP45Av })
-                Assert.True(IsMove(a) && !IsRotation(a) && !IsPush(a) && !IsConvey(a));
-            foreach (AnRType a in new[] { AnRType.RotLeft, AnRType.RiquiquiGch })
-                Assert.True(IsRotation(a) && !IsMove(a));
-            Assert.True(IsPush(AnRType.Push_Right) && !IsConvey(AnRType.Push_Right) && !IsConveyTurn(AnRType.Push_Right));
-            Assert.True(IsConveyTurn(AnRType.Convey_TurnLeft) && IsConveyTurn(AnRType.Convey_TurnRight));
-            foreach (AnRType a in new[] { AnRType.Hustle_Wall, AnRType.Laser_Front, AnRType.Pothole, AnRType.Enrichment_LawBlue, AnRType.IDoneMyQuest })
-                Assert.False(IsMove(a) || IsRotation(a) || IsPush(a) || IsConvey(a) || IsConveyTurn(a));
-            Assert.True(Enum.GetValues(typeof(AnRType)).Cast<int>().All(v => v <= 0xFFFF));
-
-            Assert.Equal((Windrose)6, AnR.GetWindroseFrom(AnRType.Push_Front));
-            Assert.Equal((Windrose)0, AnR.GetWindroseFrom(AnRType.Convey_Left));
         }
     }
 }

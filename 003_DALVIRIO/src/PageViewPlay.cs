@@ -31,7 +31,7 @@ namespace DALVIRIO
         private Button _settings = new Button() { Text = "LB_PLAY_SETTINGS" };
         private Label _status = new Label() { Dock = DockStyle.Top, Height = 66 };
         private Label _message = new Label() { Dock = DockStyle.Top, Height = 22, ForeColor = Color.DarkRed };
-        private ListView _players = new ListView() { Dock = DockStyle.Right, Width = 420, View = View.Details, FullRowSelect = true };
+        private ListView _players = new ListView() { Dock = DockStyle.Right, Width = 490, View = View.Details, FullRowSelect = true };
         private Label _podium = new Label() { Dock = DockStyle.Bottom, Height = 120 };
         private Panel _board = new BoardPanel() { Dock = DockStyle.Fill, BackColor = Color.White };
         private Timer _countdownRefresh = new Timer() { Interval = 500 };
@@ -55,6 +55,7 @@ namespace DALVIRIO
                 b.Height = 32;
                 _buttons.Controls.Add(b);
             }
+            // The list is 490 px wide: the seven columns (6 x 58 + 120 = 468), its border and a scroll bar.
             foreach (string column in _columns)
                 _players.Columns.Add(column, 58);
             _players.Columns[1].Width = 120;

@@ -65,9 +65,7 @@ namespace Evtanix.WebSocket
                 string key = ReadHandshakeKey(socket);
                 if (key == null)
                 {
-                    socket.Send(Encoding.ASCII.GetBytes("HTTP/1.1 400 Bad Request\r\nConnection: close\r\n\r\n"));
                     socket.Close();
-                    Log(WSLogLevel.Info, "refused a request that is not a WebSocket upgrade");
                     return;
                 }
                 string accept = Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes(key + _acceptGuid)));

@@ -8,8 +8,8 @@ using Microsoft.DirectX.AudioVideoPlayback;
 namespace DALVIRIO.AudioPlayer
 {
     /// <summary>
-    /// Plays one background music at a time, looped until another music or a stop, and sound
-    /// effects once each, through DirectX Audio objects kept per file. A muted kind does not play.
+    /// Plays one background music at a time, until another music or a stop, and sound effects
+    /// once each, through DirectX Audio objects kept per file. A muted kind does not play.
     /// </summary>
     public class DXAudioPlayer : IDisposable
     {

@@ -28,7 +28,7 @@ namespace JSON
 
         private static JavaScriptSerializer Serializer()
         {
-            JavaScriptSerializer serializer = new JavaScriptSerializer() { MaxJsonLength = int.MaxValue };
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
             serializer.RegisterConverters(new JavaScriptConverter[] { new DynamicJSon.DynamicJsonObject.Converter() });
             return serializer;
         }
@@ -53,17 +53,6 @@ namespace DynamicJSon
         {
             result = _members.ContainsKey(binder.Name) ? Wrap(_members[binder.Name]) : null;
             return true;
-        }
-
-        public override bool TrySetMember(SetMemberBinder binder, object value)
-        {
-            _members[binder.Name] = value;
-            return true;
-        }
-
-        public override IEnumerable<string> GetDynamicMemberNames()
-        {
-            return _members.Keys;
         }
 
         internal static object Wrap(object value)
