@@ -213,6 +213,7 @@ namespace DR2D.Tests
             finally { PlayPage.StopGame(); }
         }
     }
+
     public class SettingsPageTests
     {
         [Fact]

@@ -109,10 +109,6 @@ namespace TORRERIA.PilotChannel
             while (pipeClient.IsConnected && !cts.IsCancellationRequested)
             {
                 string serverMessage = ss.ReadString();
-                // An empty read means the server has gone; under Mono IsConnected stays true after
-                // that.
-                if (string.IsNullOrEmpty(serverMessage))
-                    break;
                 if (!string.IsNullOrEmpty(serverMessage))
                 {
                     Console.WriteLine(serverMessage);
@@ -120,6 +116,10 @@ namespace TORRERIA.PilotChannel
                     ss.WriteString(rp);
                     Console.WriteLine(rp);
                 }
+                // An empty read means the server has gone; under Mono IsConnected stays true after
+                // that.
+                else
+                    break;
             }
             pipeClient.Close();
             Thread.Sleep(4000); // Give the client some time to display results before exiting
