@@ -74,6 +74,19 @@ namespace DR2D.Tests
                 Assert.True(gotData.Wait(5000));
                 Assert.Equal(longer, received.Last());
 
+                // A message longer than the channel's buffer, and one sent in two fragments, arrive
+                // whole.
+                gotData.Reset();
+                string large = new string('c', 100000);
+                await client.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(large)), WebSocketMessageType.Text, true, CancellationToken.None);
+                Assert.True(gotData.Wait(5000));
+                Assert.Equal(large, received.Last());
+                gotData.Reset();
+                await client.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes("{\"stgy")), WebSocketMessageType.Text, false, CancellationToken.None);
+                await client.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes("Reply\":2}")), WebSocketMessageType.Text, true, CancellationToken.None);
+                Assert.True(gotData.Wait(5000));
+                Assert.Equal("{\"stgyReply\":2}", received.Last());
+
                 await client.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "bye", CancellationToken.None);
                 Assert.True(disconnected.Wait(5000));
             }

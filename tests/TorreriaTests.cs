@@ -61,6 +61,9 @@ namespace DR2D.Tests
             + "<message><source>LB_T_BUTTON</source><translation>Bouton\\nsuite</translation></message>"
             + "<message><source>LB_T_ITEM</source><translation>Élément</translation></message>"
             + "<message><source>LB_T_TIP</source><translation>Astuce</translation></message>"
+            + "<message><source>LB_T_UNFINISHED</source><translation type=\"unfinished\"></translation></message>"
+            + "</context><context><name>U</name>"
+            + "<message><source>LB_T_TIP</source><translation>Astuce</translation></message>"
             + "</context></TS>";
 
         [Fact]
@@ -98,6 +101,7 @@ namespace DR2D.Tests
                         Assert.Equal("Astuce", item.ToolTipText);
                         Assert.Equal("Fenêtre", sub.Text);
                         Assert.Equal("LB_UNKNOWN", DynTrans.dynTR("LB_UNKNOWN"));
+                        Assert.Equal("LB_T_UNFINISHED", DynTrans.dynTR("LB_T_UNFINISHED"));
                     }
                 });
             }
@@ -113,6 +117,57 @@ namespace DR2D.Tests
             PilotChannelServer server = new PilotChannelServer();
             Exception ex = await server.SendThenWaitForAckAsync("<Pilot/>", CancellationToken.None);
             Assert.IsType<InvalidOperationException>(ex);
+        }
+
+        [Fact]
+        public async Task AReplicaAcknowledgesMessagesThatFillWholeReadsOrSplitACharacterAndASendWithNoReplicaFails()
+        {
+            PilotChannelServer server = RunningProgram.RestartPilotChannel();
+            Assert.IsType<InvalidOperationException>(await server.SendThenWaitForAckAsync("<Pilot/>", new CancellationTokenSource(5000).Token));
+            int acks = 0;
+            PilotChannelEventHandler onAck = (o, e) => { if (e.State == PilotChannelIndicatorStates.ConnectedReceived && e.Message == "<Ok>") acks++; };
+            server.SomethingHasChanged += onAck;
+            System.IO.TextWriter console = Console.Out;
+            System.IO.StringWriter replicaConsole = new System.IO.StringWriter();
+            Console.SetOut(System.IO.TextWriter.Synchronized(replicaConsole));
+            PilotChannelClient replica = new PilotChannelClient();
+            try
+            {
+                PlayPage.WaitFor(() => server.State == PilotChannelIndicatorStates.Connecting);
+                string[] messages = { new string('a', 255), new string('b', 254) + "é" };
+                foreach (string message in messages)
+                    Assert.Null(await server.SendThenWaitForAckAsync(message, new CancellationTokenSource(5000).Token));
+                Assert.True(SpinWait.SpinUntil(() => acks == 2, 5000));
+                Assert.Contains(messages[1], replicaConsole.ToString());
+            }
+            finally
+            {
+                Console.SetOut(console);
+                server.SomethingHasChanged -= onAck;
+                replica.StopAsync();
+                RunningProgram.RestartPilotChannel();
+            }
+        }
+
+        [Fact]
+        public void AReplicaStopsWhileItWaitsForTheProgramOrForAMessage()
+        {
+            PilotChannelServer server = RunningProgram.RestartPilotChannel();
+            server.StopAsync().Wait(5000);
+            try
+            {
+                PilotChannelClient waiting = new PilotChannelClient();
+                Thread.Sleep(1000);
+                waiting.StopAsync();
+                Assert.True(SpinWait.SpinUntil(() => waiting.State == PilotChannelIndicatorStates.Off, 15000));
+
+                RunningProgram.RestartPilotChannel();
+                PilotChannelClient connected = new PilotChannelClient();
+                PlayPage.WaitFor(() => server.State == PilotChannelIndicatorStates.Connecting);
+                connected.StopAsync();
+                Assert.True(SpinWait.SpinUntil(() => connected.State == PilotChannelIndicatorStates.Off, 15000));
+            }
+            finally { RunningProgram.RestartPilotChannel(); }
         }
     }
 

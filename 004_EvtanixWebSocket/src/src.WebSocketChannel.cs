@@ -40,42 +40,62 @@ namespace Evtanix.WebSocket
             }
 
             if (received > 0) {
-                DataFrame frame;
-                try {
-                    // Assumes one receive holds exactly one whole frame starting at byte 0; a
-                    // partial frame closes the connection, and bytes after the first frame are
-                    // ignored.
-                    frame = DataFrame.ParseFrom(dataBuffer, (uint)received);
-                } catch (ArgumentException) {
-                    CloseConnection();
+                // A receive may end inside a frame or hold several: each whole frame is handled in
+                // turn, and the bytes of an unfinished one wait for the next receive.
+                _pending.AddRange(new ArraySegment<byte>(dataBuffer, 0, received));
+                while (true) {
+                    DataFrame frame;
+                    try {
+                        var bytes = _pending.ToArray();
+                        frame = DataFrame.ParseFrom(bytes, (uint)bytes.Length);
+                    } catch (ArgumentException) {
+                        break;
+                    }
+                    _pending.RemoveRange(0, (int)frame.FrameLength);
 
-                    return;
+                    RaiseFragmentReceived(frame);
+
+                    // A close frame is answered with a close frame of our own and ends the receive
+                    // loop.
+                    if (frame.OpCode == DataFrame.FrameOpcode.connectionClose) {
+                        CloseConnection();
+
+                        return;
+                    }
+
+                    // A ping is answered with a pong carrying its data; a pong is not passed on.
+                    if (frame.OpCode == DataFrame.FrameOpcode.connectionPing) {
+                        try {
+                            ChannelSocket.Send(DataFrame.GetBytesFrom(frame.ApplicationData, DataFrame.FrameOpcode.connectionPong));
+                        } catch (Exception) {
+                        }
+                        continue;
+                    }
+                    if (frame.OpCode == DataFrame.FrameOpcode.connectionPong)
+                        continue;
+
+                    // The fragments of a message are joined until its last one (FIN). Text and binary
+                    // messages are decoded as UTF-8 text and passed to listeners.
+                    _message.AddRange(frame.ApplicationData);
+                    if (!frame.FIN)
+                        continue;
+                    var payload = Encoding.UTF8.GetString(_message.ToArray());
+                    _message.Clear();
+
+                    OnDataReceived(new PayloadEventArgs(payload.Length, payload));
                 }
-
-                RaiseFragmentReceived(frame);
-
-                // A close frame is answered with a close frame of our own and ends the receive
-                // loop.
-                if (frame.OpCode == DataFrame.FrameOpcode.connectionClose) {
-                    CloseConnection();
-
-                    return;
-                }
-
-                // Every other opcode, including binary, ping and pong, is decoded as UTF-8 text
-                // and passed to listeners.
-                var payload = Encoding.UTF8.GetString(frame.ApplicationData);
-
-                OnDataReceived(new PayloadEventArgs(payload.Length, payload));
             } else {
                 CloseConnection();
 
                 return;
             }
 
-            // Arms the next receive only after the current frame has been fully handled.
+            // Arms the next receive only after the frames received have been fully handled.
             Listen();
         }
+
+        private readonly List<byte> _pending = new List<byte>();
+        private readonly List<byte> _message = new List<byte>();
 
         public override void CloseConnection()
         {
@@ -193,6 +213,7 @@ namespace Evtanix.WebSocket
                 if (dataFrame.PayloadLength > (UInt64)(len - readPosition))
                     throw new ArgumentException("Frame payload length exceeds received data.", "len");
 
+                dataFrame.FrameLength = readPosition + (uint)dataFrame.PayloadLength;
                 dataFrame._payloadData = new byte[dataFrame.PayloadLength];
                 Buffer.BlockCopy(dataBuffer, (int)readPosition, dataFrame._payloadData, 0, (int)dataFrame.PayloadLength);
                 // XOR with a 4-byte key; when the mask bit is clear the key stays all zero, so the
@@ -254,7 +275,7 @@ namespace Evtanix.WebSocket
                 {
                     dataFrame.PayloadLen = (UInt16)dataFrame.PayloadLength;
                 }
-                else if (dataFrame.PayloadLength < UInt16.MaxValue)
+                else if (dataFrame.PayloadLength <= UInt16.MaxValue)
                 {
                     dataFrame.PayloadLen = (byte)126;
                 }
@@ -327,7 +348,7 @@ namespace Evtanix.WebSocket
             //
             // Frame Member
             //
-            protected bool FIN { get { return (_header & (1 << 15)) == (1 << 15); } set { changeBit(value, ref _header, (1 << 15)); } }
+            public bool FIN { get { return (_header & (1 << 15)) == (1 << 15); } set { changeBit(value, ref _header, (1 << 15)); } }
             protected bool RSV1 { get { return (_header & (1 << 14)) == (1 << 14); } set { changeBit(value, ref _header, (1 << 14)); } }
             protected bool RSV2 { get { return (_header & (1 << 13)) == (1 << 13); } set { changeBit(value, ref _header, (1 << 13)); } }
             protected bool RSV3 { get { return (_header & (1 << 12)) == (1 << 12); } set { changeBit(value, ref _header, (1 << 12)); } }
@@ -344,6 +365,10 @@ namespace Evtanix.WebSocket
             protected UInt16 PayloadLen { get { return (UInt16)(_header & (127 << 0)); } set { _header &= unchecked((UInt16)~(127 << 0)); _header |= (UInt16)(value & 127); } }
 
             public UInt64 PayloadLength { get;  set; }
+            /// <summary>
+            /// The bytes the parsed frame takes: its header and its payload.
+            /// </summary>
+            public uint FrameLength { get; private set; }
 
             public byte[] ExtensionData { get;  set; }
             public byte[] ApplicationData { get;  set; }

@@ -34,8 +34,8 @@ namespace TORRERIA
 
         public bool loadTranslations(string filePath)
         {
-            XmlTextReader reader = new XmlTextReader(filePath);
-            return loadTranslations(reader);
+            using (XmlTextReader reader = new XmlTextReader(filePath))
+                return loadTranslations(reader);
         }
 
         /// <summary>
@@ -49,12 +49,15 @@ namespace TORRERIA
             reader.XmlResolver = null;
             Stack<string> stkTag = new Stack<string>();
             Stack<string> stkValue = new Stack<string>();
+            int msgBase = 0;
             while (reader.Read())
             {
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element: // The node is an element.
                         stkTag.Push(reader.Name);
+                        if (reader.Name == "message")
+                            msgBase = stkValue.Count;
 
                         if (reader.Name == "TS")
                             _langId= reader.GetAttribute(name: "language");
@@ -82,13 +85,19 @@ namespace TORRERIA
                         {
                             // Relies on source coming before translation inside each message, so
                             // translation pops first. Peek keeps the context name for the next
-                            // message.
+                            // message. An empty (unfinished) translation pushes no text: its
+                            // source is dropped and stays untranslated.
+                            if (stkValue.Count - msgBase < 2)
+                            {
+                                stkValue.Pop();
+                                break;
+                            }
                             string translation = stkValue.Pop();
                             string source = stkValue.Pop();
                             string context = stkValue.Peek();
-                            // Dictionary.Add throws ArgumentException if the same source text
-                            // appears twice in the file, even in different contexts.
-                            _dic.Add(source, new TransDicItem(key:source,singularValue:translation,context: context));
+                            // A source text found again, in another context, takes the later
+                            // translation.
+                            _dic[source] = new TransDicItem(key:source,singularValue:translation,context: context);
                         }
                         break;
                     case XmlNodeType.Attribute:

@@ -156,6 +156,9 @@ namespace TORRERIA.PilotChannel
                 // The buffer size must match the 255 used in the read and in the end-of-message
                 // check.
                 byte[] buffer = new byte[255];
+                // The decoder keeps the bytes of a character that a read splits for the next read.
+                Decoder decoder = Encoding.UTF8.GetDecoder();
+                char[] chars = new char[Encoding.UTF8.GetMaxCharCount(255)];
 
                 // To convert the (Receive Message) byte array to string.
                 // Don't forget to clear the message to prevent replay.
@@ -184,11 +187,12 @@ namespace TORRERIA.PilotChannel
 
                     if (readBytes != 0)
                     {
-                        message += Encoding.UTF8.GetString(buffer, index: 0, count: readBytes);
+                        message += new string(chars, 0, decoder.GetChars(buffer, 0, readBytes, chars, 0));
 
                         // A read shorter than the buffer marks the end of a message. For example,
                         // 600 bytes arrive as reads of 255, 255 and 90, and the message is raised
-                        // after the 90-byte read.
+                        // after the 90-byte read. A sender ends a message whose length is a
+                        // multiple of 255 with a space, so that its last read is short.
                         if (readBytes < 255)
                         {
                             // Any complete incoming message counts as the acknowledgement. It is
@@ -244,7 +248,8 @@ namespace TORRERIA.PilotChannel
         {
             Exception ex = null;  // default is no exception.
 
-            // If the pipe exists but no client is connected, nothing is sent and null is returned.
+            // If the pipe exists but no client is connected, nothing is sent and an exception is
+            // returned.
             if (_pipeServerStream != null)
             {
                 if (_pipeServerStream.IsConnected == true)
@@ -255,6 +260,8 @@ namespace TORRERIA.PilotChannel
 
                         // Get bytes to send to the pipe...
                         byte[] buffer = Encoding.UTF8.GetBytes(msg);
+                        if (buffer.Length % 255 == 0)
+                            buffer = Encoding.UTF8.GetBytes(msg + " ");
 
                         _pipeServerStream.Write(buffer, 0, buffer.Length);
 
@@ -275,6 +282,10 @@ namespace TORRERIA.PilotChannel
 
                         ex = e; // an exception has occured.
                     }
+                }
+                else
+                {
+                    ex = new InvalidOperationException("No client is connected!");
                 }
             }
 

@@ -99,16 +99,19 @@ namespace TORRERIA.PilotChannel
                     PipeDirection.InOut, PipeOptions.None);
 
             Console.WriteLine("Connecting to server...\n");
-            // Connect without a timeout waits until a server pipe named "Dr2d" exists on this
-            // machine. Cancellation is not seen during that wait.
-            pipeClient.Connect();
+            // Waits until a server pipe named "Dr2d" exists on this machine, or until a stop. A
+            // stop also closes the pipe, which ends a read.
+            try { pipeClient.ConnectAsync(cts.Token).Wait(); } catch (AggregateException) { }
+            cts.Token.Register(pipeClient.Close);
 
             var ss = new StreamString(pipeClient);
-            // Cancellation is checked only between messages. Each non-empty message is answered
-            // with "<Ok>".
+            // Each non-empty message is answered with "<Ok>".
             while (pipeClient.IsConnected && !cts.IsCancellationRequested)
             {
-                string serverMessage = ss.ReadString();
+                string serverMessage;
+                // A stop closes the pipe under the read, which then fails.
+                try { serverMessage = ss.ReadString(); }
+                catch (Exception) when (cts.IsCancellationRequested) { break; }
                 if (!string.IsNullOrEmpty(serverMessage))
                 {
                     Console.WriteLine(serverMessage);
