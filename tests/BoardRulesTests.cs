@@ -183,5 +183,56 @@ namespace DR2D.Tests
             }
             finally { PlayPage.StopGame(); }
         }
+
+        [Fact]
+        public void AHitTakesOneEnergyAndARobotWithNoneLeftStaysAtZero()
+        {
+            List<Player> players = LoadWithIA(1);
+            try
+            {
+                Place(players[0], 6, 6, Windrose.North);
+                players[0].Energy = 1;
+                players[0].performMovement(new Movement(AnRType.IGotFistRight));
+                Assert.Equal(0, players[0].Energy);
+                players[0].performMovement(new Movement(AnRType.IGotFistRight));
+                Assert.Equal(0, players[0].Energy);
+            }
+            finally { PlayPage.StopGame(); }
+        }
+
+        [Fact]
+        public void AComputerPlayerTurnsEitherWayOrAboutWhicheverWayItWalks()
+        {
+            List<Player> players = LoadWithIA(1);
+            try
+            {
+                Place(players[0], 6, 6, Windrose.North);
+                var moves = new List<Tuple<AnRType, AnRType>>();
+                for (int i = 0; i < 40; i++)
+                {
+                    ICartouche cartouche;
+                    ((IStrategy)players[0]).onRoundRequireCartouche(out cartouche);
+                    moves.AddRange(cartouche.Movements.Where(m => m.Count == 2).Select(m => Tuple.Create(m[0], m[1])));
+                }
+                Assert.Contains(Tuple.Create(AnRType.Walk, AnRType.RotRight), moves);
+                Assert.Contains(Tuple.Create(AnRType.WalkBwd, AnRType.RotLeft), moves);
+                Assert.Contains(moves, m => m.Item2 == AnRType.Face2Face);
+            }
+            finally { PlayPage.StopGame(); }
+        }
+
+        [Fact]
+        public void CellIndicesRunRowByRowOnABoardWiderThanHigh()
+        {
+            var board = new DALVIRIO.Games.Board() { Width = 10, Height = 8 };
+            var seen = new HashSet<uint>();
+            for (ushort y = 1; y <= 8; y++)
+                for (ushort x = 1; x <= 10; x++)
+                {
+                    uint idx = board.fromXYtoIndex(x, y);
+                    Assert.True(seen.Add(idx) && idx < 80);
+                    Assert.Equal(new Location(x, y), board.fromIndexToXY(idx));
+                }
+        }
     }
 }

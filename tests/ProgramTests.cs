@@ -298,6 +298,8 @@ namespace DR2D.Tests
                 sp.Play(Soundtrack.Conveyor);
                 Assert.Null(sp.Effect(missing));
                 Assert.Throws<ArgumentException>(() => sp.Register(Soundtrack.None, game));
+                sp.Play(Soundtrack.None);
+                sp.PlayOrResume(Soundtrack.None);
 
                 sp.UnregisterAll();
                 Assert.Null(sp.Music);

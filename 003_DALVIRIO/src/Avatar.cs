@@ -58,6 +58,7 @@ namespace DALVIRIO
             BigFace = new Bitmap(96, 96);
             using (Graphics gImg = Graphics.FromImage(BigFace))
                 gImg.DrawImage(imgLarge[isLimage - 1], new Rectangle(0, 0, 96, 96));
+            foreach (Image img in imgLarge) img.Dispose();
             PawnFace = imgSmall[isLface - 1]; // null
             // Only playerId tells robots apart, so two avatars with the same id get the same
             // nickname.

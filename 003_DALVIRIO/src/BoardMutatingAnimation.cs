@@ -47,11 +47,6 @@ namespace DALVIRIO
                 frameImg = srcImg.Clone() as Image;
                 using (Graphics g = Graphics.FromImage(frameImg))
                 {
-                    if (fadeMode == FadeMode.FadeIn)
-                        alpha += alphaIncrement;
-                    else
-                        alpha -= alphaIncrement;
-
                     // The clone already contains the source. Clearing it first lets the
                     // alpha-scaled redraw show through.
                     g.Clear(Color.Transparent);
@@ -63,6 +58,7 @@ namespace DALVIRIO
                     ImageAttributes attr = new ImageAttributes();
                     attr.SetColorMatrix(cm);
                     g.DrawImage(srcImg, new Rectangle(0, 0, srcImg.Width, srcImg.Height), 0, 0, srcImg.Width, srcImg.Height, GraphicsUnit.Pixel, attr);
+                    attr.Dispose();
 
                     // The sheen runs from half-transparent white to fully transparent at the
                     // current angle.
@@ -76,6 +72,12 @@ namespace DALVIRIO
                     }
 
                     angle += angleIncrement;
+                    // Stepped after the frame is drawn, so the first frame shows the starting
+                    // alpha and the last one the final alpha.
+                    if (fadeMode == FadeMode.FadeIn)
+                        alpha += alphaIncrement;
+                    else
+                        alpha -= alphaIncrement;
 
                     images.Add(frameImg);
                 }

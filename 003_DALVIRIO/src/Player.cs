@@ -39,9 +39,9 @@ namespace DALVIRIO
         public ushort Energy
         {
             get { return _Energy; }
-            // Every write is clamped to 0..EnergyMaxValue, so two +1 steps from 8 stop at 9 and
-            // assigning 12 stores 9.
-            set { _Energy = (ushort)Math.Max((ushort)0, Math.Min(value, EnergyMaxValue)); }
+            // Every write is clamped to 0..EnergyMaxValue, so two +1 steps from 8 stop at 9,
+            // assigning 12 stores 9, and a -1 step from 0 (which wraps to 65535) stores 0.
+            set { _Energy = (ushort)Math.Max((short)0, Math.Min((short)value, (short)EnergyMaxValue)); }
         }
         /// <summary>
         /// inStandby reads this as true whenever it is above zero, and ToString appends its value.
@@ -159,11 +159,12 @@ namespace DALVIRIO
             var d = Path.GetDirectoryName(MainApp.MasterLogic._gamePlay.GameFilePath);
             if (MainApp.MasterLogic._gamePlay.Prefs.Replay_OnOff && !String.IsNullOrEmpty(d))
             {
-                // The file name joins year, day of year, then hour and minute with no separator or
-                // padding.
+                // The file name joins year, day of year, then hour and minute on two digits each
+                // with no separator, all read from one clock reading.
+                DateTime now = DateTime.Now;
                 filePath = Path.Combine(d
                     , MainApp.MasterLogic._gamePlay.Prefs.Replay_FilePathPattern
-                    , String.Format("{0}.{1}.{2}{3}", DateTime.Now.Year, DateTime.Now.DayOfYear, DateTime.Now.Hour, DateTime.Now.Minute));
+                    , String.Format("{0}.{1}.{2:00}{3:00}", now.Year, now.DayOfYear, now.Hour, now.Minute));
             }
 
             this._replayArch = new ReplayArch(filePath, id);

@@ -194,7 +194,7 @@ namespace DALVIRIO
                     if (ic2 > 0)
                     {
                         // 2) to left or right
-                        AnRType toLeftOrRight = (AnRType)((ic1 == 2) ? AnRType.Face2Face : (ic1 == 1) ? AnRType.RotLeft : AnRType.RotRight);
+                        AnRType toLeftOrRight = (AnRType)((ic2 == 2) ? AnRType.Face2Face : (ic2 == 1) ? AnRType.RotLeft : AnRType.RotRight);
                         nextSpacialPos = Player.computeAnR(nextSpacialPos, toLeftOrRight, null);
 
                         cartouche.Movements.Add(new Movement(toFrontOrRear, toLeftOrRight));

@@ -83,12 +83,12 @@ namespace DALVIRIO
 
         #region join
         /// <summary>
-        /// Needs an open hub. A full hub ignores the request silently, and a closed registration
-        /// only prints a message.
+        /// A hub not yet open or full ignores the request silently, and a closed registration only
+        /// prints a message.
         /// </summary>
         public void AddWSPlayer(int wscUniqueId, int msReplyTimeout)
         {
-            if (_players.Count < 8)
+            if (_players != null && _players.Count < 8)
             {
                 if (_isActiveRegistration)
                 {

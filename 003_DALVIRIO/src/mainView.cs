@@ -474,6 +474,9 @@ namespace DALVIRIO
 
             if(hasElapsed == false)
             {
+                // The check and the set are made under one lock, as the UI thread and the tick
+                // both come here.
+                lock (_lockTask)
                 if(cbTask == null)
                 {
                     // Polls every 300 ms until the fade runs out. cbTask is cleared before the
@@ -555,8 +558,8 @@ namespace DALVIRIO
             var pt = this.Location;
             pt.Offset(new Point(this.Size.Width  / 2, this.Size.Height  / 2 ));
 
-            APropos popup = new APropos();
-            popup.ShowDialog();
+            using (APropos popup = new APropos())
+                popup.ShowDialog();
         }
         void AboutNotice()
         {

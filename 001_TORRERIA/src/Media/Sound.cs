@@ -5,8 +5,6 @@ namespace Media
     using System.Runtime.InteropServices;
     using System.Diagnostics;
 
-    public enum Soundtrack { None, Bip, padraHoch, padraLo, Monkey, Tnt }
-
     public class SoundEffect
     {
         static Dictionary<Soundtrack, SoundEffect> _Soundtracks;
@@ -35,7 +33,11 @@ namespace Media
             {
                 SoundEffect st = new SoundEffect(filePath);
                 if (_Soundtracks.ContainsKey(stKey))
+                {
+                    // The replaced effect's player is closed.
+                    _Soundtracks[stKey]._wmp.close();
                     _Soundtracks.Remove(stKey);
+                }
                 _Soundtracks.Add(stKey, st);
                 return true;
             }

@@ -169,7 +169,7 @@ namespace TORRERIA
                         // The translation comes after the band is filled, so the band stays in
                         // tile coordinates and only the tile image moves.
                         g.TranslateTransform(dx, dy);
-                        g.DrawImage(baseImg.Clone() as Image, new Point(0, 0));
+                        g.DrawImage(baseImg, new Point(0, 0));
                     }
                     result.Add(animImg);
                 }
@@ -258,7 +258,7 @@ namespace TORRERIA
 
                             g.FillRectangle(br, whole);
                         }
-                        finally { br.Dispose(); }
+                        finally { br.Dispose(); g.Dispose(); }
 
                         result.Add(animImg);
                     }
@@ -316,15 +316,15 @@ namespace TORRERIA
                     }
                     else if (this._tt == TileType.conv_eEsN)
                     {
-                        xlim = width;
-                        ylim = .0f;
+                        xlim = .0f;
+                        ylim = height;
 
                         hoz = false;
                     }
                     else if (this._tt == TileType.conv_eOsS)
                     {
-                        xlim = .0f ;
-                        ylim = height;
+                        xlim = width;
+                        ylim = .0f;
 
                         hoz = false;
                     }
@@ -415,7 +415,7 @@ namespace TORRERIA
 
                             // Thick pen of (width + height) / 3, e.g. 64 px at 96×96, so the curve
                             // covers the area the glow can light.
-                            var tsp = new Pen(pbr, (width + height) / 3f);
+                            using (var tsp = new Pen(pbr, (width + height) / 3f))
                             using (var  gfx = Graphics.FromImage(animImg))
                             {
                                 // Every frame draws the same spline through all points. Only the
@@ -427,15 +427,17 @@ namespace TORRERIA
                     }
                         result.Add(animImg);
                 }
+                    gp.Dispose();
                 }
 
                 else
                 {
 
                 // Gradient direction per straight conveyor, in GDI+ degrees (0 points along +x, 90
-                // along +y). eNOsE shares eOsE's 180°, and any other type keeps 0°.
-                if      ( this._tt == TileType.conv_eEsO) angle = .0f;
-                else if (this._tt == TileType.conv_eOsE  || this._tt == TileType.conv_eNOsE) angle = 180f;
+                // along +y), the way the belt runs. eNOsE shares eOsE's 0°, and any other type keeps
+                // 0°.
+                if      ( this._tt == TileType.conv_eEsO) angle = 180f;
+                else if (this._tt == TileType.conv_eOsE  || this._tt == TileType.conv_eNOsE) angle = .0f;
                 else if (this._tt == TileType.conv_eNsS) angle = 90f;
                 else if (this._tt == TileType.conv_eSsN) angle = 270f;
                     
@@ -456,6 +458,7 @@ namespace TORRERIA
 
                             g.FillRectangle(br, whole);
                         }
+                        g.Dispose();
 
                         result.Add(animImg);
                     }

@@ -100,7 +100,6 @@ namespace TORRERIA
                 for (x = 0; x < 8; x++)
                 {
                     frame = null;
-                    frame = _img.Clone() as Image;
 
                     // Each frame starts as a blank, transparent bitmap, and only the trail and the
                     // shifted image are drawn onto it.
@@ -140,11 +139,12 @@ namespace TORRERIA
                         // The transform is set after the band is filled, so only the tile image
                         // moves and not its trail.
                         g.TranslateTransform(dx, dy);
-                        g.DrawImage(_img.Clone() as Image, new Point(0, 0));
+                        g.DrawImage(_img, new Point(0, 0));
                     }
 
                     yield return frame;
                 }
+                brush.Dispose();
 
                 yield break;
             }
@@ -212,6 +212,7 @@ namespace TORRERIA
                             lgradBrush1.WrapMode = WrapMode.TileFlipXY;
                             g.FillRectangle(lgradBrush1, rect);
                         }
+                        g.Dispose();
 
                         yield return frame;
                     }
@@ -231,8 +232,8 @@ namespace TORRERIA
                     else if (_tt == TileType.conv_eNsE) { xShift = 0; yShift = _height; dirWay1 = true; }
                     else if (_tt == TileType.conv_eNsO) { xShift = _width; yShift = _height; dirWay1 = true; }
                     else if (_tt == TileType.conv_eEsS) { xShift = 0; yShift = 0; dirWay1 = false; }
-                    else if (_tt == TileType.conv_eEsN) { xShift = _width; yShift = 0; dirWay1 = false; }
-                    else if (_tt == TileType.conv_eOsS) { xShift = 0; yShift = _height; dirWay1 = false; }
+                    else if (_tt == TileType.conv_eEsN) { xShift = 0; yShift = _height; dirWay1 = false; }
+                    else if (_tt == TileType.conv_eOsS) { xShift = _width; yShift = 0; dirWay1 = false; }
                     else if (_tt == TileType.conv_eOsN) { xShift = _width; yShift = _height; dirWay1 = false; }
 
                     if (dirWay1)
@@ -321,7 +322,7 @@ namespace TORRERIA
                             pthGrBrush.SurroundColors = surroundColors1;
                             // The pen is a third of width plus height, which is 64 px on a 96x96
                             // tile.
-                            Pen p2 = new Pen(pthGrBrush, ((_width + _height) / 3f));
+                            using (Pen p2 = new Pen(pthGrBrush, ((_width + _height) / 3f)))
                             using (Graphics g2 = Graphics.FromImage(frame))
                             {
                                 g2.DrawCurve(p2, surroundPoints);
@@ -330,18 +331,20 @@ namespace TORRERIA
 
                         yield return frame;
                     }
+                    gPath.Dispose();
 
                 }
                 else
                 {
-                    // This only picks the gradient axis; an unmatched type keeps angle 0.
+                    // This only picks the gradient axis, the way the belt runs; an unmatched type keeps
+                    // angle 0.
                     if (this._tt == TileType.conv_eEsO)
                     {
-                        angle = 0f;
+                        angle = 180f;
                     }
                     else if ((this._tt == TileType.conv_eOsE) || (this._tt == TileType.conv_eNOsE))
                     {
-                        angle = 180f;
+                        angle = 0f;
                     }
                     else if (this._tt == TileType.conv_eNsS)
                     {
@@ -369,6 +372,7 @@ namespace TORRERIA
                             lgradBrush1.WrapMode = WrapMode.TileFlipXY;
                             g.FillRectangle(lgradBrush1, rect);
                         }
+                        g.Dispose();
 
                         yield return frame;
                     }

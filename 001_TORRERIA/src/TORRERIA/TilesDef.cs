@@ -107,11 +107,12 @@ namespace TORRERIA
         }
 
         /// <summary>
-        /// True when the key resolves either by type name or by label.
+        /// True when the key resolves either by type name or by label to a catalogued type.
         /// </summary>
         public static bool existsTypeFromKey(string key)
         {
-            return (TilesDef.GetTypeFromKey(key) != TileType.aucun);
+            TileType tt = TilesDef.GetTypeFromKey(key);
+            return _db.Exists(n => n.Item1 == tt);
         }
 
         //Cette méthode retourne notre objet TypeTuile à partir du nom du type de tuile passé en parametre.
@@ -164,6 +165,8 @@ namespace TORRERIA
             TileType tt = TilesDef.GetTypeFromKey(key);
             Image img = Image.FromFile(filePath);
             Item dd = _db.Find(x => x.Item1 == tt);
+            // An unknown key releases the file before the assignment below throws.
+            if (dd == null) img.Dispose();
             dd.Item4 = img;
         }
 

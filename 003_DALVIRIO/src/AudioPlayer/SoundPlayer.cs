@@ -120,10 +120,14 @@ namespace DALVIRIO.AudioPlayer
 
         /// <summary>
         /// Only music differs from Play: it resumes instead of restarting. Effects play the same in
-        /// both. An unregistered key does nothing.
+        /// both. An unregistered key, or None, does nothing.
         /// </summary>
         public void PlayOrResume(Soundtrack stk)
         {
+            // None names no sound: nothing plays.
+            if (stk == Soundtrack.None)
+                return;
+
             // 音楽（BGM）種類に含まれている場合
             if (((IEnumerable<string>)(System.Enum.GetNames(typeof(MusicKey)))).Contains(stk.ToString()))
             {
@@ -153,6 +157,10 @@ namespace DALVIRIO.AudioPlayer
 
         public void Play(Soundtrack stk)
         {
+            // None names no sound: nothing plays.
+            if (stk == Soundtrack.None)
+                return;
+
             // 音楽（BGM）種類に含まれている場合
             if (((IEnumerable<string>)(System.Enum.GetNames(typeof(MusicKey)))).Contains(stk.ToString()))
             {

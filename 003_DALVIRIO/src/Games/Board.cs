@@ -49,14 +49,14 @@ namespace DALVIRIO.Games
 
                 var gboardElmt = (XmlElement)xgboardDoc.SelectSingleNode( "//Gameboard" );
 
-                // A missing or non-numeric width or height keeps the current value, which the
-                // clamps below still check.
+                // A missing Gameboard element, width or height, or a non-numeric one, keeps the
+                // current value, which the clamps below still check.
                 var W = 0U;
-                if( UInt32.TryParse( gboardElmt.GetAttribute( "width"  ), out W ) )
+                if( UInt32.TryParse( gboardElmt?.GetAttribute( "width"  ), out W ) )
                     this.Width = W;
 
                 var H = 0U;
-                if( UInt32.TryParse( gboardElmt.GetAttribute( "height"  ), out H ) )
+                if( UInt32.TryParse( gboardElmt?.GetAttribute( "height"  ), out H ) )
                     this.Height = H;
 
                 // Each side is clamped to 6..12 tiles, and every correction adds a warning.
@@ -186,8 +186,8 @@ namespace DALVIRIO.Games
         /// <summary>
         /// x and y are 1-based. On a 12 by 12 board, x 3 and y 2 give 2 + 12 * 1 = 14.
         /// </summary>
-        public UInt32 fromXYtoIndex( UInt16 x, UInt16 y ) { return (UInt32)( ( x - 1 ) % (int)this.Width ) + ( this.Height * ( y - 1U ) ); }
-        public Location fromIndexToXY( UInt32 idx )       { return new Location( (UInt16)( 1 + ( idx % this.Width ) ), (UInt16)Math.Floor( (Decimal)( idx / this.Height ) ) ); }
+        public UInt32 fromXYtoIndex( UInt16 x, UInt16 y ) { return (UInt32)( ( x - 1 ) % (int)this.Width ) + ( this.Width * ( y - 1U ) ); }
+        public Location fromIndexToXY( UInt32 idx )       { return new Location( (UInt16)( 1 + ( idx % this.Width ) ), (UInt16)( 1 + Math.Floor( (Decimal)( idx / this.Width ) ) ) ); }
 
     }
 
@@ -218,6 +218,7 @@ namespace DALVIRIO.Games
                 var brushfrg = new System.Drawing.SolidBrush( System.Drawing.Color.BlueViolet );
                 gr.FillRectangle( brushbkg, 0, 0, 30, 30 );
                 gr.FillRectangle( brushfrg, 1, 1, 28, 28 );
+                gr.Dispose(); brushbkg.Dispose(); brushfrg.Dispose();
             }
         }
 

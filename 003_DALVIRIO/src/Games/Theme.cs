@@ -60,9 +60,12 @@ namespace DALVIRIO.Games
                 xgaFilePath = eAssets.GetAttribute("file");
                 xgaFilePath = System.IO.Path.Combine(_rootFilePath, xgaFilePath);
                 // Tiles from the assets file go straight into TilesDef, not into any style. A
-                // missing file skips tile loading.
+                // missing file skips tile loading; a file that fails to load fails the game's load.
                 if (File.Exists(xgaFilePath))
-                    LoadTilesFromExternalResources(xgaFilePath);
+                {
+                    Exception tex = LoadTilesFromExternalResources(xgaFilePath);
+                    if (tex != null) throw tex;
+                }
 
             }
             XmlNodeList eSoundeffects = eGameTheme.SelectNodes("SoundEffect");
@@ -110,7 +113,7 @@ namespace DALVIRIO.Games
             {
                 if (stl != null)
                 {
-                    // Returns every entry, stripping the prefix only from tile keys.
+                    // Returns the tile entries, without their prefix.
                     Dictionary<String, String> dico = stl.getAllTilesAssets();
                     foreach (KeyValuePair<String, String> kvp in dico)
                         TilesDef.SetImageFromExternalResource(kvp.Key, kvp.Value);
@@ -246,7 +249,8 @@ namespace DALVIRIO.Games
                     String key = stKey;
                     // 10 is the length of "TileAsset#". The 12 and 11 below match "SoundEffect#"
                     // and "Soundtrack#", so they must change together with the prefixes.
-                    if (key.StartsWith("TileAsset#")) key = key.Substring(10);
+                    if (!key.StartsWith("TileAsset#")) continue;
+                    key = key.Substring(10);
                     String file = _elements[stKey];
 
                     dico.Add(key, file);

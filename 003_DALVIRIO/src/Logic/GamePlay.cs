@@ -422,6 +422,7 @@ namespace DALVIRIO.Logic
                             }
                         }
                         thumb.Save(thumbPath);
+                        thumb.Dispose();
                     }
 
                     ///Lecture Legacy des Effets sonores

@@ -699,8 +699,12 @@ namespace DALVIRIO.Logic
 
             await Task.Run(async () =>
             {
-                // WaitAll blocks, so it runs on a pool thread instead of the sequencer's.
-                if (Task.WaitAll(new Task[] { msgAckTsk, timealiveTsk }, MainApp.Settings.PilotChannelTimeout) == false || msgAckTsk.IsFaulted)
+                // WaitAll blocks, so it runs on a pool thread instead of the sequencer's. It throws
+                // once both are done if the send failed, which the IsFaulted test below handles.
+                bool inTime;
+                try { inTime = Task.WaitAll(new Task[] { msgAckTsk, timealiveTsk }, MainApp.Settings.PilotChannelTimeout); }
+                catch (AggregateException) { inTime = true; }
+                if (inTime == false || msgAckTsk.IsFaulted)
                 {
                     _CancellationToken.Cancel();
                     ActiveStep = GameStep.Paused;
@@ -1591,11 +1595,13 @@ namespace DALVIRIO.Logic
                                 {
                                     if (all_movIn.ContainsKey(ply) && all_movIn[ply].Count != 0)
                                     {
-                                        hasMoved = false;
+                                        // hasMoved keeps what earlier robots of this sweep did.
+                                        bool plyMoved;
                                         do
                                         {
-                                            hasMoved = performMovements(ply, ref geoposOut, ref all_movIn, ref all_movOut);
-                                        } while (hasMoved && all_movIn[ply].Count > 0);
+                                            plyMoved = performMovements(ply, ref geoposOut, ref all_movIn, ref all_movOut);
+                                            hasMoved |= plyMoved;
+                                        } while (plyMoved && all_movIn[ply].Count > 0);
                                     }
                                 }
 

@@ -117,9 +117,9 @@ namespace DALVIRIO.Logic
                 var wav = _WavSoundtracks[esk];
                 if (wav != null)
                 {
-                    // A Tag of true marks the clip as started so PauseAll and ResumeAll can find
-                    // it; StopEventSound clears it.
-                    wav.Tag = true;
+                    // A bool Tag marks the clip as started so PauseAll can find it, and tells
+                    // ResumeAll whether it loops; StopEventSound clears it.
+                    wav.Tag = loop;
                     if (loop)
                         wav.PlayLooping();
                     else
@@ -133,10 +133,11 @@ namespace DALVIRIO.Logic
             if (!_isActivated) return;
             if (_wmp != null)
                 _wmp.controls.pause();
-            // SoundPlayer has no pause, so clips flagged as playing are stopped but keep their Tag
-            // set, letting ResumeAll restart them from the beginning.
+            // SoundPlayer has no pause, so clips flagged as started are stopped but keep their Tag
+            // set, letting ResumeAll restart the looping ones from the beginning. A clip played
+            // once may have ended, and is not played again.
             foreach (var v in _WavSoundtracks.Values)
-                if (v.Tag is bool && (bool)v.Tag)
+                if (v.Tag is bool)
                     v.Stop();
         }
         public void ResumeAll()
@@ -146,7 +147,7 @@ namespace DALVIRIO.Logic
                 _wmp.controls.play();
             foreach (var v in _WavSoundtracks.Values)
                 if (v.Tag is bool && (bool)v.Tag)
-                    v.Play();
+                    v.PlayLooping();
         }
         public void StopAll()
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Threading;
 
@@ -71,7 +72,8 @@ namespace DALVIRIO.WebSocket
     private Dictionary<int, ManualResetEvent> _syncWs_ReplyEvents = new Dictionary<int, ManualResetEvent>(_MaxPlayersCount);
     private Dictionary<int, string> _syncWs_ReplyData = new Dictionary<int, String>(_MaxPlayersCount);
 
-    private Dictionary<int, ClientPlayer> _ClientPlayers = new Dictionary<int, ClientPlayer>(_MaxPlayersCount);
+    // Clients join and leave on the server's threads while callers read it.
+    private ConcurrentDictionary<int, ClientPlayer> _ClientPlayers = new ConcurrentDictionary<int, ClientPlayer>();
 
     public WebSocketHub() { _wsServerUri = "ws://localhost:8181/dr2d"; }
 
@@ -81,7 +83,9 @@ namespace DALVIRIO.WebSocket
     public void OpenWSHub(String uri = null)
     {
       if (!String.IsNullOrEmpty(uri)) { _wsServerUri = uri; }
-      // Reopening forgets earlier clients without raising leave events for them.
+      // A server still open is stopped first, which closes its clients' channels; the clients
+      // still listed are then forgotten.
+      CloseWSHub();
       _ClientPlayers.Clear();
       wss = new WebSocketServer(ServiceUri);
       //To see logs in the console
@@ -111,7 +115,7 @@ namespace DALVIRIO.WebSocket
         ClientPlayer player = new ClientPlayer() { WebChannel = sender };
         // Registered before the handlers are attached, because those handlers look the player up
         // by its channel.
-        _ClientPlayers.Add(player.UId, player);
+        _ClientPlayers.TryAdd(player.UId, player);
         //Intercept received data
         sender.DataReceived += OnDataReceived;
         //Disconnection
@@ -134,8 +138,8 @@ namespace DALVIRIO.WebSocket
     {
       if ((_ClientPlayers == null) || (!_ClientPlayers.ContainsKey(uid)))
       { return; }
-      if (_ClientPlayers[uid]._cts != null)
-      { _ClientPlayers[uid]._cts.Cancel(); }
+      // The field is read once: the waiting call may set it to null meanwhile.
+      _ClientPlayers[uid]._cts?.Cancel();
     }
     /// <summary>
     /// Blocks until a reply, ct, CancelWaitForReply, a disconnect or the timeout. msgReply stays
@@ -183,13 +187,15 @@ namespace DALVIRIO.WebSocket
           if (_syncWs_ReplyData.ContainsKey(uid))
           { _syncWs_ReplyData.Remove(uid); }
         }
+        evt.Dispose();
       }
       catch (Exception exc) { Console.WriteLine("err: " + exc.ToString()); }
     }
 
     public void Send(int uid, string msg)
     {
-      if (_ClientPlayers.ContainsKey(uid)) { _ClientPlayers[uid].Send(msg); }
+      ClientPlayer player;
+      if (_ClientPlayers.TryGetValue(uid, out player)) { player.Send(msg); }
     }
     #endregion WS siMulation of a synchronous & asynchronous primitive
 
@@ -238,7 +244,8 @@ namespace DALVIRIO.WebSocket
           // This must run before Remove, since CancelWaitForReply looks the player up by UId.
           CancelWaitForReply(player.UId);
 
-          _ClientPlayers.Remove(player.UId);
+          ClientPlayer removed;
+          _ClientPlayers.TryRemove(player.UId, out removed);
 
           this.RaiseWSHubActivityLeave(player.UId);
         }
