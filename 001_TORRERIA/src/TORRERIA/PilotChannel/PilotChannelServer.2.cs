@@ -191,7 +191,7 @@ namespace TORRERIA.PilotChannel
 
                         // A read shorter than the buffer marks the end of a message. For example,
                         // 600 bytes arrive as reads of 255, 255 and 90, and the message is raised
-                        // after the 90-byte read. A sender ends a message whose length is a
+                        // after the 90-byte read. StreamString ends a message whose length is a
                         // multiple of 255 with a space, so that its last read is short.
                         if (readBytes < 255)
                         {
@@ -258,12 +258,8 @@ namespace TORRERIA.PilotChannel
                     {
                         RaisePilotChannelEvent(new PilotChannelEventArgs(PilotChannelIndicatorStates.ConnectedSending, msg: null));
 
-                        // Get bytes to send to the pipe...
-                        byte[] buffer = Encoding.UTF8.GetBytes(msg);
-                        if (buffer.Length % 255 == 0)
-                            buffer = Encoding.UTF8.GetBytes(msg + " ");
-
-                        _pipeServerStream.Write(buffer, 0, buffer.Length);
+                        // Written on the channel's framing, the one the replica reads.
+                        new StreamString(_pipeServerStream).WriteString(msg);
 
                         RaisePilotChannelEvent(new PilotChannelEventArgs(PilotChannelIndicatorStates.ConnectedSent, msg));
                         
