@@ -39,9 +39,6 @@ namespace DALVIRIO
         /// </summary>
         public Avatar(ushort playerId, int idxRef) // Big self-generated : images redimensionnées en 96x96
         {
-            int idx = idxRef;
-            int isLimage = idxRef;
-            int isLface = idxRef;
             Color[] palette = {
                 Color.SteelBlue, Color.Yellow, Color.LawnGreen, Color.Cyan,
                 Color.DarkMagenta, Color.DeepPink, Color.Tomato, Color.Lavender
@@ -52,14 +49,14 @@ namespace DALVIRIO
                 Properties.Resources.robot18_233x233, Properties.Resources.robot19_744x744, Properties.Resources.robot20_220x220
             };
             Image[] imgSmall = new Image[8];
-            BackgroundColor = palette[idx - 1];
+            BackgroundColor = palette[idxRef - 1];
             // Every large picture is stretched to 96x96 whatever its own size or aspect ratio, so
             // a 220x200 source gets distorted.
             BigFace = new Bitmap(96, 96);
             using (Graphics gImg = Graphics.FromImage(BigFace))
-                gImg.DrawImage(imgLarge[isLimage - 1], new Rectangle(0, 0, 96, 96));
+                gImg.DrawImage(imgLarge[idxRef - 1], new Rectangle(0, 0, 96, 96));
             foreach (Image img in imgLarge) img.Dispose();
-            PawnFace = imgSmall[isLface - 1]; // null
+            PawnFace = imgSmall[idxRef - 1]; // null
             // Only playerId tells robots apart, so two avatars with the same id get the same
             // nickname.
             Pseudo = string.Format("Mécanoïd #{0}", playerId);

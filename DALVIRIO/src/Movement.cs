@@ -27,8 +27,7 @@ namespace DALVIRIO
         {
             List<string> lst = new List<string>(base.Count);
             base.ForEach(a => lst.Add(a.ToString()));
-            String ret = String.Join<String>(",", lst.ToArray());
-            return ret;
+            return String.Join<String>(",", lst.ToArray());
         }
     }
 }

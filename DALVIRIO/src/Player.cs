@@ -172,8 +172,7 @@ namespace DALVIRIO
 
         public void printMyMovements(IMovement mov)
         {
-            // mov must be a List<AnRType> at runtime; any other IMovement makes the cast throw.
-            if ((mov != null) && (((List<AnRType>)mov).Count > 0))
+            if ((mov != null) && (mov.Count > 0))
                 Console.WriteLine(String.Format("\"{0:00}\" : Mouvement: {1}", UniqueId, mov.ToString()));
             else
                 Console.WriteLine(String.Format("\"{0:00}\" : Mouvement: No Movement!", UniqueId));
@@ -541,7 +540,7 @@ namespace DALVIRIO
 
             // Steps are applied in list order onto the same position, so a rotation before a walk
             // changes where the walk lands.
-            foreach (var anr in (List<AnRType>)mvmts)
+            foreach (var anr in mvmts)
             {
                 computeAnR(null, anr, this);
             }//foreach

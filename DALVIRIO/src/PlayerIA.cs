@@ -43,8 +43,7 @@ namespace DALVIRIO
         }
         public static Player Create(ushort id)
         {
-            Player ret = new PlayerIA(id);
-            return ret;
+            return new PlayerIA(id);
         }
 
         #region IStrategy interface
@@ -194,7 +193,7 @@ namespace DALVIRIO
                     if (ic2 > 0)
                     {
                         // 2) to left or right
-                        AnRType toLeftOrRight = (AnRType)((ic2 == 2) ? AnRType.Face2Face : (ic2 == 1) ? AnRType.RotLeft : AnRType.RotRight);
+                        AnRType toLeftOrRight = (ic2 == 2) ? AnRType.Face2Face : (ic2 == 1) ? AnRType.RotLeft : AnRType.RotRight;
                         nextSpacialPos = Player.computeAnR(nextSpacialPos, toLeftOrRight, null);
 
                         cartouche.Movements.Add(new Movement(toFrontOrRear, toLeftOrRight));

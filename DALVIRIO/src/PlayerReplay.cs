@@ -29,8 +29,7 @@ namespace DALVIRIO
         /// </summary>
         public static Player Create(ushort id)
         {
-            Player result = new PlayerReplay(id);
-            return result;
+            return new PlayerReplay(id);
         }
 
  #region iStrategy Membres
@@ -145,7 +144,7 @@ namespace DALVIRIO
                     _spindle.Add(cc);
 
 
-                    cc = cc = new Cartouche();
+                    cc = new Cartouche();
                     cc.Movements.Add(new Movement(AnRType.TCHAO_PAUSE));
                     cc.Movements.Add(new Movement(AnRType.TCHAO_PAUSE));
                     cc.Movements.Add(new Movement(AnRType.TCHAO_PAUSE));

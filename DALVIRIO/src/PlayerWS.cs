@@ -34,8 +34,7 @@ namespace DALVIRIO
 
         public static Player Create(ushort id,int wscUId,int msReplyTimeout)
         {
-            Player p = new PlayerWS(id,wscUId, msReplyTimeout);
-            return p;
+            return new PlayerWS(id,wscUId, msReplyTimeout);
         }
         private void CallThenWaitForReply(StgyBulk.SeqType seq,dynamic argsIn,ref dynamic argsRef)
         {
@@ -74,7 +73,7 @@ namespace DALVIRIO
                 string prop = string.Format("mcnd{0:00}", mcnd);
                 // Each move is sent as "0xHHHH, Name". For example, 26 gives "0x001A, " followed
                 // by its enum name.
-                ArrayList arrMoves = new ArrayList(movements[mcnd].Select(anr => string.Format("0x{0:X4}, {1}",(int)anr, ((AnRType)anr).ToString())).ToList());
+                ArrayList arrMoves = new ArrayList(movements[mcnd].Select(anr => string.Format("0x{0:X4}, {1}",(int)anr, anr.ToString())).ToList());
                 dyna.Add(prop, arrMoves);
             }
             return new DynamicJSon.DynamicJsonObject(dyna);

@@ -204,11 +204,11 @@ namespace DALVIRIO.Games
         /// When TilesDef has no image for the type, a 30 by 30 placeholder is drawn: a blue-violet
         /// square inside a 1-pixel bisque border.
         /// </summary>
-        public Tile( Location loc, TileType tity )
+        public Tile( Location loc, TileType tileType )
         {
             Loc  = loc;
-            Type = tity;
-            Img  = TilesDef.GetImageFromType(tity);
+            Type = tileType;
+            Img  = TilesDef.GetImageFromType(tileType);
 
             if( Img == null )
             {
@@ -225,7 +225,7 @@ namespace DALVIRIO.Games
         /// <summary>
         /// Argument order differs from the other constructor: type first, then x and y.
         /// </summary>
-        public Tile( TileType tity, UInt16 locX, UInt16 locY ) : this( new Location( locX, locY ), tity )
+        public Tile( TileType tileType, UInt16 locX, UInt16 locY ) : this( new Location( locX, locY ), tileType )
         { ; }
 
 

@@ -124,8 +124,7 @@ namespace DALVIRIO.Logic
         {
             // Ascending order with FirstOrDefault picks the smallest round, or 0 when no law has
             // been acquired.
-            var xxx = _questEventList.Where((e) => { return e._event == QuestEventType.Law1Acquired || e._event == QuestEventType.Law2Acquired || e._event == QuestEventType.Law3Acquired; }).OrderBy((e) => { return e._round; }).Select((e) => { return e._round; }).FirstOrDefault();
-            return xxx;
+            return _questEventList.Where((e) => { return e._event == QuestEventType.Law1Acquired || e._event == QuestEventType.Law2Acquired || e._event == QuestEventType.Law3Acquired; }).OrderBy((e) => { return e._round; }).Select((e) => { return e._round; }).FirstOrDefault();
         }
         List<QuestEventMarkup> _questEventList;
     }

@@ -58,9 +58,9 @@ namespace DALVIRIO.Logic
                     // Keys are matched to Soundtrack names ignoring case, and a key with no match
                     // is traced and skipped. The lookup then uses the enum's own spelling, not the
                     // key as written.
-                    var tmp = Enum.Parse(typeof (AudioPlayer.Soundtrack), strKey, true);
-                    var aud = Games.Theme.Self.CurrentStyle.getSoundEffect(tmp.ToString());
-                    _sp.Register((AudioPlayer.Soundtrack) tmp, aud);
+                    var soundtrack = Enum.Parse(typeof (AudioPlayer.Soundtrack), strKey, true);
+                    var aud = Games.Theme.Self.CurrentStyle.getSoundEffect(soundtrack.ToString());
+                    _sp.Register((AudioPlayer.Soundtrack) soundtrack, aud);
                 }
                 catch (Exception e)
                 {
@@ -72,9 +72,9 @@ namespace DALVIRIO.Logic
             {
                 try
                 {
-                    var tmp = Enum.Parse(typeof (AudioPlayer.Soundtrack), strKey, true);
-                    var aud = Games.Theme.Self.CurrentStyle.getSoundMusic(tmp.ToString());
-                    _sp.Register((AudioPlayer.Soundtrack) tmp, aud);
+                    var soundtrack = Enum.Parse(typeof (AudioPlayer.Soundtrack), strKey, true);
+                    var aud = Games.Theme.Self.CurrentStyle.getSoundMusic(soundtrack.ToString());
+                    _sp.Register((AudioPlayer.Soundtrack) soundtrack, aud);
                 }
             catch (Exception e)
             {
@@ -350,14 +350,14 @@ namespace DALVIRIO.Logic
                     SelectBoard(0);
                     // This is the union of tile locations over all boards, so a free slab is
                     // tile-free on every board.
-                    HashSet<TORRERIA.Location> _TmpLocations = new HashSet<TORRERIA.Location>();
+                    HashSet<TORRERIA.Location> tiledLocations = new HashSet<TORRERIA.Location>();
                     foreach (var board in AllBoards)
                     {
                         foreach (var tile in board.AllTiles)
                         {
-                            if (!_TmpLocations.Contains(tile.Loc))
+                            if (!tiledLocations.Contains(tile.Loc))
                             {
-                                _TmpLocations.Add(tile.Loc);
+                                tiledLocations.Add(tile.Loc);
                             }
                         }
                     }
@@ -368,10 +368,10 @@ namespace DALVIRIO.Logic
                     {
                         for (ushort x = 0; x < GameBoardSelected.Width; x++)
                         {
-                            var tmp = new TORRERIA.Location((ushort)(x+1), (ushort)(y+1));
-                            if (!_TmpLocations.Contains(tmp))
+                            var loc = new TORRERIA.Location((ushort)(x+1), (ushort)(y+1));
+                            if (!tiledLocations.Contains(loc))
                             {
-                                _freeSlabs.Add(tmp);
+                                _freeSlabs.Add(loc);
                             }
                         }
                     }
@@ -407,16 +407,16 @@ namespace DALVIRIO.Logic
                                     // A cell with no tile is drawn with the Undefined image.
                                     long key = x + GameBoardSelected.Width * y;
 
-                                    TORRERIA.TileType tmp;
+                                    TORRERIA.TileType tileType;
                                     if (tilesDictionnary.ContainsKey(key))
                                     {
-                                        tmp = tilesDictionnary[key].Type;
+                                        tileType = tilesDictionnary[key].Type;
                                     }
                                     else
                                     {
-                                        tmp = TORRERIA.TileType.Undefined;
+                                        tileType = TORRERIA.TileType.Undefined;
                                     }
-                                    var img = TORRERIA.TilesDef.GetImageFromType(tmp );
+                                    var img = TORRERIA.TilesDef.GetImageFromType(tileType );
                                     gx.DrawImage(img, x * sizeReduce, y * sizeReduce, sizeReduce, sizeReduce);
                                 }
                             }

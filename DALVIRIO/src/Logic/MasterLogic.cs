@@ -1276,20 +1276,20 @@ namespace DALVIRIO.Logic
                 if (_playersHub.Players == null)
                     return;
 
-                Player anWsConn = _playersHub.Players[i];
+                Player player = _playersHub.Players[i];
 
                 // Delegates compare equal when they wrap the same method on the same instance.
                 // Players who ended the quest therefore still receive competitor updates,
                 // quest-achieved and finalisation calls, and nothing else.
-                if (anWsConn.questEnded && performSequence != new ASequence(this.GameSequence_RoundCompetitorsUpdates) && performSequence != new ASequence(this.GameSequence_QuestAchieved) && performSequence != new ASequence(this.GameSequence_Finalisation))
+                if (player.questEnded && performSequence != new ASequence(this.GameSequence_RoundCompetitorsUpdates) && performSequence != new ASequence(this.GameSequence_QuestAchieved) && performSequence != new ASequence(this.GameSequence_Finalisation))
                     return;
 
                 // An unlinked player is not asked for a cartouche; RoundRequireCartouche later
                 // gives it an empty default program.
-                if (anWsConn.isUnlinked && performSequence == new ASequence(this.GameSequence_RoundRequireCartouche))
+                if (player.isUnlinked && performSequence == new ASequence(this.GameSequence_RoundRequireCartouche))
                     return;
 
-                performSequence((IStrategy)anWsConn, i);
+                performSequence((IStrategy)player, i);
                 return;
             };
 
@@ -1528,7 +1528,7 @@ namespace DALVIRIO.Logic
                             {
                                 foreach (Player ply in orderedPlayers)
                                 {
-                                    if (!ply.isUnlinked && !ply.inStandby && !ply.isFrozen && ply.Energy < 3 && (int)CurrentCartIdx < 5 && _safeSpindleIn.ContainsKey(ply.UniqueId))
+                                    if (!ply.isUnlinked && !ply.inStandby && !ply.isFrozen && ply.Energy < 3 && CurrentCartIdx < CartIdx._5 && _safeSpindleIn.ContainsKey(ply.UniqueId))
                                     {
                                         ICartouche safeCartouche = _safeSpindleIn[ply.UniqueId];
                                         int idx = (int)CurrentCartIdx - 1;
@@ -2045,7 +2045,7 @@ namespace DALVIRIO.Logic
                         // There are five slots per round. After slot 5 the round ends with, in
                         // order of priority, quest achieved, finalisation, or a new cartouche
                         // request.
-                        if ((int)CurrentCartIdx < 5)
+                        if (CurrentCartIdx < CartIdx._5)
                             SequenceNext = GameSequenceStep.RoundRobotMovement;
                         else if (questAchievedThisRound)
                             SequenceNext = GameSequenceStep.QuestAchieved;

@@ -136,25 +136,21 @@ namespace TORRERIA
         {
             // First throws InvalidOperationException for a type that is not in the catalogue, such
             // as aucun.
-            string imagedalle = _db.Where(n => (n.Item1 == key)).Select(n => (n.Item3)).First();
-            return imagedalle;
+            return _db.Where(n => (n.Item1 == key)).Select(n => (n.Item3)).First();
         }
 
         [System.Obsolete("... please use 'GetCardinalPairFromType' instead.")]
         public static Windrose GetWindroseFromType(TileType tt)
         {
             // Only the exit side is kept.
-            Tuple<Cardinal, Cardinal> item = TilesDef.GetCardinalPairFromType(tt);
-            Windrose w = item.Item2.toWindrose();
-            return w;
+            return TilesDef.GetCardinalPairFromType(tt).Item2.toWindrose();
         }
 
         public static Tuple<Cardinal, Cardinal> GetCardinalPairFromType(TileType tt)
         {
             // Item1 is the entry side and Item2 the exit side. Throws for a type that is not in
             // the catalogue.
-            Tuple<Cardinal, Cardinal> ret = _db.Where(n => (n.Item1 == tt)).Select(n => (new Tuple<Cardinal, Cardinal>(n.Item5, n.Item6))).First();
-            return ret;
+            return _db.Where(n => (n.Item1 == tt)).Select(n => (new Tuple<Cardinal, Cardinal>(n.Item5, n.Item6))).First();
         }
 
         public static void SetImageFromExternalResource(string key, string filePath)
@@ -164,10 +160,10 @@ namespace TORRERIA
             // TilesAnim is first used, because animations copy their images only once.
             TileType tt = TilesDef.GetTypeFromKey(key);
             Image img = Image.FromFile(filePath);
-            Item dd = _db.Find(x => x.Item1 == tt);
+            Item item = _db.Find(x => x.Item1 == tt);
             // An unknown key releases the file before the assignment below throws.
-            if (dd == null) img.Dispose();
-            dd.Item4 = img;
+            if (item == null) img.Dispose();
+            item.Item4 = img;
         }
 
         //Cette méthode retourne l'image à partir de la clé passé en paramètre
@@ -203,10 +199,8 @@ namespace TORRERIA
         //Cette méthode retourne l'image eclatée du laser (croix)
         public static Image GetLaserDamageImage()
         {
-            string imagedalle = "laserDamages";
             // Null when the resource is missing.
-            Image img = TORRERIA.Properties.Resources.ResourceManager.GetObject(imagedalle) as System.Drawing.Bitmap;
-            return img;
+            return TORRERIA.Properties.Resources.ResourceManager.GetObject("laserDamages") as System.Drawing.Bitmap;
         }
     }
 }
